@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class AudioClipSet
+{
+    public AudioClip[] audioClips;
+    
+    public ObjBase objBase;
+    private Randomizer randomizer = null;
+    public void Play()
+    {
+        if (randomizer == null)
+            randomizer = new Randomizer(0, audioClips.Length - 1);
+        // The random pick is skipped while the object's AudioSource is playing, so clips never
+        // overlap. The Randomizer range 0..Length-1 is fixed on first play.
+        if(objBase.GetComponent<AudioSource>() == null || !objBase.GetComponent<AudioSource>().isPlaying)
+        objBase.playAudio(audioClips[randomizer.GetRandom()]);
+    }
+    public void Stop()
+    {
+        if (objBase.GetComponent<AudioSource>() != null)
+            objBase.GetComponent<AudioSource>().Stop();
+    }
+}

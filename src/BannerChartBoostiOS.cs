@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty subclass; every call falls through to the BANNER defaults.
+/// </summary>
+public class BannerChartBoostiOS : BANNER 
+{
+}

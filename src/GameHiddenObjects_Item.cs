@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GameHiddenObjects_Item : TouchObject
+{
+	public AnimationClip takeAnimationClip;
+	public AudioClip     takeAudioClip;
+}
