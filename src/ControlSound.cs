@@ -3,6 +3,7 @@ using UnityEngine;
 public class ControlSound : ObjectButton 
 {
 	bool muted = false;
+	bool mute;
 
 	/// <summary>
 	/// Mirrors the saved sound setting; nothing here mutes audio itself.

@@ -70,7 +70,7 @@ public class GameIAP : Game
 	private string getPrice()
 	{
 		string price = null;
-        price = IAB.GetProductPrice("com.example.app.full");
+        price = IAB.GetProductPrice(IAB.ID0);
 		
 		price = price.Replace (".00", string.Empty);
 		price = price.Replace (",00", string.Empty);
@@ -91,12 +91,12 @@ public class GameIAP : Game
 
     private void startPurchase()
     {
-        IAB.Purchase("com.example.app.full");
+        IAB.Purchase(IAB.ID0);
     }
 
     private void startRestore()
     {
-        IAB.Purchase("com.example.app.full");
+        IAB.Purchase(IAB.ID0);
     }
 	
 

@@ -180,7 +180,7 @@ public class GameIndex : Game
 		else if( IAB.Available() == false || ACCOUNT.GetXK() || ACCOUNT.IsAdsMode() )
 		{
 			if( BANNER.HasInterstitial() ) BANNER.ShowInterstitial();
-			else if( BANNER.HasRewardedVideo() ) BANNER.ShowRewardedVideo();
+			else if( BANNER.HasRewardedVideo() ) BANNER.ShowRewardedVideo(null);
 		}
 		else if( BANNER.RequiredInterstitial() ) BANNER.ShowInterstitial();
 	}

@@ -59,7 +59,7 @@ public class GamePuzzle_Helper : TouchObject
 			toKill=false;
 			if(onKillAction!=null)
 				onKillAction();
-			delete();
+			Delete();
 		}
 	}
 }

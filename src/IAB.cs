@@ -16,6 +16,8 @@ public class IAB : ObjBase
     private const string PSK = "YOUR_PRE_SHARED_KEY";
 
     private static bool available;
+    private static bool hack;
+    private static bool phoophell;
     private float lastQueryTime = -1f;
     private static List<GoogleSkuInfo> skuListAvailable = null;
 
