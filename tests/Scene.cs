@@ -59,4 +59,54 @@ static class Scene
 	{
 		return PlayerLoop.Log.Exists(line => line.Contains(text));
 	}
+
+	public static AudioClip Clip(string name, float seconds)
+	{
+		return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+	}
+
+	public static AnimationClip Anim(string name, float seconds = 1)
+	{
+		return new AnimationClip { name = name, length = seconds };
+	}
+
+	/// <summary>The main menu scene: the character "pers" with its bump, the buttons and three quest cells.</summary>
+	public static GameMain BuildMain()
+	{
+		Camera();
+		GameObject root = Obj("main", null);
+		GameMain main = root.AddComponent<GameMain>();
+		main.interfaceOn = false;
+		main.voiceCatcherName = "pers";
+		main.personBumpName = "bump";
+		main.audioPersHallo = Clip("hallo", 2);
+		main.audioPersMeeting = Clip("meeting", 2);
+		main.audioPersYourNameIs = Clip("your-name-is", 1);
+		main.audioPersIsCorrect = Clip("is-correct", 1);
+		main.audioUserNameDefault = Clip("name-default", 1);
+		main.audioPersSpeaches = new[] { Clip("speach-1", 2), Clip("speach-2", 2) };
+		main.audioPersOnPleasure = new[] { Clip("pleasure", 1) };
+		main.audioPersOnAttack = Clip("attack", 1);
+		main.clipPersIdle = Anim("idle");
+		main.clipPersRecord = Anim("record");
+		main.clipPersUserSpeach = new[] { Anim("user-speach") };
+		main.clipPersSpeach = new[] { Anim("speach") };
+		main.clipPersOnPleasure = Anim("on-pleasure");
+		main.clipPersOnAttack = Anim("on-attack");
+		Obj("OBJECT-SUBMIT", root, 0, 0, 300).AddComponent<BoxCollider>();
+		Obj("text-submit", root, 0, 500);
+		GameObject pers = Obj("pers", root, -300, -100, 200);
+		pers.AddComponent<AudioSource>();
+		pers.AddComponent<VoiceCatch>();
+		Obj("bump", pers, 0, 0, 1).AddComponent<BoxCollider>();
+		foreach (string button in new[] { "button-other", "button-rename", "button-buy" })
+			Obj(button, root, 450, 300 - 100 * System.Array.IndexOf(new[] { "button-other", "button-rename", "button-buy" }, button), 60).AddComponent<BoxCollider>();
+		GameObject mic = Obj("button-micro", root, 450, -300, 60);
+		mic.AddComponent<BoxCollider>();
+		mic.AddComponent<ObjectButton>();
+		GameObject items = Obj("ITEMS", root);
+		for (int i = 1; i <= 3; i++)
+			Obj("item-" + i, items, 250 * (i - 2) + 100, 150, 200).AddComponent<BoxCollider>();
+		return main;
+	}
 }
