@@ -249,7 +249,7 @@ public class Node
 				Node[] founded = null;
 				if (enterNode.nodes != null) {
 						foreach (Node node in enterNode.nodes) {
-								Node[] n = findNodes (node, point, passedNodes);
+								Node[] n = findNodes (node, point, passedNodes, precision);
 								if (n != null) {
 										if (founded != null) {
 												Node[] old = founded;
