@@ -57,7 +57,7 @@ public class TouchObject : ObjBase
 	/// </summary>
 	protected static GameObject pick()
 	{
-		if (pickFrame != Time.frameCount)
+		if (pickFrame != Time.frameCount || picked == null)
 		{
 			pickFrame = Time.frameCount;
 			picked = null;

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine: Resources.Load reads the plain-text prefab files
 // (Resources/<path>.prefab): one indented line per object, two spaces a level; the object's
 // name, then its components by type name, each optionally followed by field=value;
-// position=, scale=, tag= and active= apply to the object itself.
+// position=, scale=, tag= and active= apply to the object itself; an array of assets is a
+// comma-separated list of Resources paths; a clip is missing art, named as asked and one second
+// long.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -147,6 +149,21 @@ namespace UnityEngine
 				return Enum.Parse(type, value);
 			if (type == typeof(string[]))
 				return value.Split(',');
+			if (type == typeof(AnimationClip))
+				return new AnimationClip { name = value, length = 1 };
+			if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()))
+			{
+				// Asset references by Resources path; missing art stays a null entry.
+				string[] paths = value.Split(',');
+				Array assets = Array.CreateInstance(type.GetElementType(), paths.Length);
+				for (int i = 0; i < paths.Length; i++)
+				{
+					Object asset = Load(paths[i]);
+					if (type.GetElementType().IsInstanceOfType(asset))
+						assets.SetValue(asset, i);
+				}
+				return assets;
+			}
 			string[] parts = value.Split(',');
 			float[] f = new float[parts.Length];
 			for (int i = 0; i < parts.Length; i++)
