@@ -1,9 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Dragged by the pointer from a press on it (or from the moment it is added while the pointer is
-/// held); on release it reports, then springs back to its base position (its local position when
-/// it was added) and reports again.
+/// Dragged by the pointer from a press on it, or from its first frame when it is added under a
+/// pointer that is held or just let go (a drag copy made on a touch). Its base position is its
+/// local position on that first frame, in its parent's space (the sliding puzzle compares it with
+/// localPosition; the word game compares its x with the world x, the same where the word's
+/// container stands at x 0). On release it reports, then springs back to the base position and
+/// reports again.
 /// </summary>
 public class ObjectDrag : TouchObject
 {
@@ -19,14 +22,10 @@ public class ObjectDrag : TouchObject
 	private Vector3 backFrom;
 	private float backStart;
 
-	void Awake()
-	{
-		basePosition = transform.localPosition;
-	}
-
 	void Start()
 	{
-		if (Input.GetMouseButton(0) && !isFrozen())
+		basePosition = transform.localPosition;
+		if ((Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && !isFrozen() && pick() == gameObject)
 			startDrag();
 	}
 
@@ -59,7 +58,7 @@ public class ObjectDrag : TouchObject
 				drag = false;
 				if (onReleaseAction != null)
 					onReleaseAction(gameObject.GetInstanceID());
-				if (autoBack())
+				if (backForceOn || autoBack())
 					goToBasePosition();
 			}
 		}
@@ -85,7 +84,7 @@ public class ObjectDrag : TouchObject
 	}
 
 	/// <summary>
-	/// Whether a release springs back by itself.
+	/// Whether a release springs back by itself; backForceOn makes it always do.
 	/// </summary>
 	protected virtual bool autoBack()
 	{
