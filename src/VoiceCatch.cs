@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Listens to the microphone: a level above threshold starts a recording, silenceTime of quiet ends
-/// it, and the recording (named "voice") is played back through this object's AudioSource.
-/// StartSpeach plays any clip the same way; the callbacks report the recording and each clip's start
-/// and end.
+/// it, and the recording (named "voice") is played back through this object's AudioSource, after
+/// which listening goes on. It does not listen while its own AudioSource plays. StartSpeach plays
+/// any clip the same way; the callbacks report the recording and each clip's start and end.
 /// </summary>
 public class VoiceCatch : ObjBase
 {
@@ -51,16 +51,23 @@ public class VoiceCatch : ObjBase
 			Microphone.End(null);
 		catching = false;
 		recording = false;
+		catchAfterSpeach = false;
 	}
 
+	/// <summary>
+	/// True while listening, the playback of a recording included.
+	/// </summary>
 	public bool IsCatching()
 	{
-		return catching;
+		return catching || catchAfterSpeach;
 	}
 
+	/// <summary>
+	/// True from the start of a recording until its playback ends.
+	/// </summary>
 	public bool IsRecording()
 	{
-		return recording;
+		return recording || catchAfterSpeach;
 	}
 
 	public void StartSpeach(AudioClip clip)
@@ -100,6 +107,8 @@ public class VoiceCatch : ObjBase
 		float[] samples = new float[count];
 		micClip.GetData(samples, readPosition);
 		readPosition = position;
+		if (getSource().isPlaying)
+			return;
 		float level = 0;
 		foreach (float s in samples)
 			level = Mathf.Max(level, Mathf.Abs(s));
