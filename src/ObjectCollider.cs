@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Reports each object that starts touching this object's collider.
+/// Reports each object that starts touching this object's collider. An added body has no gravity
+/// and is held in place, so it only reports the contacts.
 /// </summary>
 public class ObjectCollider : ObjBase
 {
@@ -13,7 +14,7 @@ public class ObjectCollider : ObjBase
 		{
 			Rigidbody body = gameObject.AddComponent<Rigidbody>();
 			body.useGravity = false;
-			body.isKinematic = true;
+			body.constraints = RigidbodyConstraints.FreezeAll;
 		}
 	}
 

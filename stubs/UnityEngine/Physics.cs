@@ -162,7 +162,8 @@ namespace UnityEngine
 		FreezePositionZ = 8,
 		FreezeRotationX = 16,
 		FreezeRotationY = 32,
-		FreezeRotationZ = 64
+		FreezeRotationZ = 64,
+		FreezeAll = 126
 	}
 
 	public class Collision
@@ -182,7 +183,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool useGravity = true;
-		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 		public float sleepThreshold = 0.005f;
 		bool sleeping;
@@ -234,7 +234,6 @@ namespace UnityEngine
 		{
 			Rigidbody source = (Rigidbody)original;
 			useGravity = source.useGravity;
-			isKinematic = source.isKinematic;
 			constraints = source.constraints;
 			sleepThreshold = source.sleepThreshold;
 		}
