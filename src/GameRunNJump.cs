@@ -367,7 +367,7 @@ public class GameRunNJump : Game {
 	/// <summary>
 	/// Picks a random duration in a window a quarter of the range wide, which slides from the top
 	/// of the range toward the bottom as rate goes from 0 to 1. For 3 to 5 s: rate 0 gives 4.5 to
-	/// 5, and rate 1 gives 2.5 to 3.
+	/// 5, and rate 1 gives 3 to 3.5.
 	/// </summary>
 	float getRated(float tFrom,float tTo,float rate) {
 		float d = tTo - tFrom;

@@ -36,7 +36,7 @@ public class GameSwampJump_Item : ObjBase {
 	IEnumerator onComplete (float delay) {
 		// The item is deleted first, so the callback already sees it gone.
 		yield return new WaitForSeconds(delay);
-		ObjBase.Delete(gameObject);
+		DestroyImmediate(gameObject);
 		if (onCompleteAction != null) onCompleteAction();
 	}
 
