@@ -5,8 +5,6 @@ using UnityEngine;
 /// </summary>
 public class ObjectParticle : ObjBase
 {
-	public bool emitting;
-
 	public void StartParticles()
 	{
 		setEmitting(true);
@@ -19,7 +17,6 @@ public class ObjectParticle : ObjBase
 
 	private void setEmitting(bool on)
 	{
-		emitting = on;
 		for (int i = 0; i < transform.childCount; i++)
 			transform.GetChild(i).gameObject.SetActive(on);
 	}
