@@ -9,9 +9,9 @@ public class AudioClipSet
     public void Play()
     {
         if (randomizer == null)
-            randomizer = new Randomizer(0, audioClips.Length - 1);
+            randomizer = new Randomizer(0, audioClips.Length);
         // The random pick is skipped while the object's AudioSource is playing, so clips never
-        // overlap. The Randomizer range 0..Length-1 is fixed on first play.
+        // overlap. The Randomizer over all clip indices is fixed on first play.
         if(objBase.GetComponent<AudioSource>() == null || !objBase.GetComponent<AudioSource>().isPlaying)
         objBase.playAudio(audioClips[randomizer.GetRandom()]);
     }
