@@ -15,6 +15,7 @@ public class AudioPlayer : ObjBase
     ArrayList audioList;
     AudioSource audioSource;
     ListItem currItem = null;
+    float delayTo = -1;
 
     VoiceCatch voiceCatcher = null;
     static AudioPlayer audioPlayer = null;
@@ -85,11 +86,11 @@ public class AudioPlayer : ObjBase
     }
     /// <summary>
     /// Once the source is idle, the finished item's action runs first. The next queued clip is
-    /// started only after that.
+    /// started only after that, and after its delay.
     /// </summary>
     void Update()
     {
-        if (audioSource.isPlaying == false)
+        if (audioSource.isPlaying == false && Time.time >= delayTo)
         {
             if (currItem != null)
             {
@@ -97,7 +98,12 @@ public class AudioPlayer : ObjBase
                     currItem.action();
                 currItem = null;
             }
-            if (audioList.Count > 0)
+            if (audioList.Count > 0 && ((ListItem)audioList[0]).delay > 0)
+            {
+                delayTo = Time.time + ((ListItem)audioList[0]).delay;
+                ((ListItem)audioList[0]).delay = 0;
+            }
+            else if (audioList.Count > 0)
             {
                 currItem = (ListItem)audioList[0];
                 playAudioVoice(currItem.clip);
