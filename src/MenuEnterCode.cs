@@ -7,7 +7,8 @@ using UnityEngine;
 public class MenuEnterCode : Menu
 {
 	const int CODE_LENGTH = 3;
-	static readonly string[] digitWords = { "ноль", "один", "два", "три", "четыре", "пять", "шесть", "семь", "восемь", "девять" };
+	static readonly string[] digitsRu = { "ноль", "один", "два", "три", "четыре", "пять", "шесть", "семь", "восемь", "девять" };
+	static readonly string[] digitsEn = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
 
 	private string code = "";
 	private string entered = "";
@@ -20,14 +21,15 @@ public class MenuEnterCode : Menu
 		menu.onSuccess = onSuccess;
 		menu.onCancel = onCancel;
 		menu.SetText("txt-caption", caption);
-		string words = "";
+		StringLocalized words = new StringLocalized { ru = "", en = "" };
 		for (int i = 0; i < CODE_LENGTH; i++)
 		{
 			int digit = Random.Range(1, 10);
 			menu.code += digit;
-			words += (i > 0 ? " " : "") + digitWords[digit];
+			words.ru += (i > 0 ? " " : "") + digitsRu[digit];
+			words.en += (i > 0 ? " " : "") + digitsEn[digit];
 		}
-		menu.SetText("txt-code", words);
+		MenuClass.SetText(menu.gameObject, "txt-code", words);
 	}
 
 	protected override void init()

@@ -10,6 +10,12 @@ using UnityEngine;
 /// </summary>
 static class Scene
 {
+	/// <summary>No server runs here: HTTP goes to a closed port of this machine, so WWW fails at once.</summary>
+	static Scene()
+	{
+		System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9");
+	}
+
 	public static void Reset()
 	{
 		PlayerLoop.Reset();

@@ -1,91 +1,54 @@
-// Stand-in for the prime31 AdMob Android plugin (older API without AdMobAdType): the members
-// src/BannerAdmobAndroid.cs uses, written from that caller. It keeps the banner's state (created,
-// hidden) and reports a received ad for every request made while a banner exists; nothing is
-// drawn. Interstitials are never ready (the game passes no interstitial id). Every answer is
-// raised synchronously inside the call.
+// Stand-in for the prime31 AdMob Android plugin: the members src/BannerAdmobAndroid.cs uses,
+// written from that caller. It keeps the banner's state and reports a received ad for every
+// request made while a banner exists; nothing is drawn. No interstitial is ever loaded (the game
+// passes no interstitial id). Every answer is raised inside the call.
 using System;
 
 public enum AdMobAndroidAd
 {
-	phone320x50,
-	tablet300x250,
-	tablet468x60,
-	tablet728x90,
 	smartBanner
 }
 
 public enum AdMobAdPlacement
 {
-	TopLeft,
 	TopCenter,
-	TopRight,
-	Centered,
-	BottomLeft,
-	BottomCenter,
-	BottomRight
+	BottomCenter
 }
 
 public static class AdMobAndroid
 {
-	static bool bannerCreated;
-	static bool bannerHidden;
-	static AdMobAdPlacement placement;
-	static string bannerUnitId;
-
-	/// <summary>For tests to read: a banner exists (created and not destroyed).</summary>
-	public static bool IsBannerCreated
-	{
-		get { return bannerCreated; }
-	}
+	static bool created;
+	static bool hidden;
 
 	/// <summary>For tests to read: a banner exists and is not hidden.</summary>
 	public static bool IsBannerShown
 	{
-		get { return bannerCreated && !bannerHidden; }
+		get { return created && !hidden; }
 	}
 
-	/// <summary>For tests to read: where the last banner was created.</summary>
-	public static AdMobAdPlacement BannerPlacement
-	{
-		get { return placement; }
-	}
-
-	/// <summary>For tests to read: the ad unit id of the last banner created.</summary>
-	public static string BannerUnitId
-	{
-		get { return bannerUnitId; }
-	}
-
-	/// <summary>Creates (or replaces) the banner, shown, and reports a received ad.</summary>
 	public static void createBanner(string adUnitId, AdMobAndroidAd type, AdMobAdPlacement placement)
 	{
-		bannerUnitId = adUnitId;
-		AdMobAndroid.placement = placement;
-		bannerCreated = true;
-		bannerHidden = false;
-		AdMobAndroidManager.RaiseReceivedAd();
+		created = true;
+		hidden = false;
+		refreshAd();
 	}
 
-	/// <summary>A new request for the existing banner; without a banner nothing happens.</summary>
 	public static void refreshAd()
 	{
-		if (bannerCreated)
+		if (created)
 			AdMobAndroidManager.RaiseReceivedAd();
 	}
 
 	public static void hideBanner(bool shouldHide)
 	{
-		if (bannerCreated)
-			bannerHidden = shouldHide;
+		hidden = shouldHide;
 	}
 
 	public static void destroyBanner()
 	{
-		bannerCreated = false;
-		bannerHidden = false;
+		created = false;
 	}
 
-	/// <summary>No interstitial is ever loaded here.</summary>
 	public static void requestInterstital(string interstitialUnitId)
 	{
 	}
@@ -99,19 +62,16 @@ public static class AdMobAndroid
 	{
 	}
 
-	/// <summary>Test hook (only a test's own call may use this): no banner, as before the first createBanner. Listeners stay.</summary>
+	/// <summary>Test hook: no banner.</summary>
 	public static void ResetState()
 	{
-		bannerCreated = false;
-		bannerHidden = false;
-		placement = default(AdMobAdPlacement);
-		bannerUnitId = null;
+		created = false;
+		hidden = false;
 	}
 }
 
 public static class AdMobAndroidManager
 {
-	// Every event the caller subscribes to; some are never raised here.
 #pragma warning disable 0067
 	public static event Action receivedAdEvent;
 	public static event Action<string> failedToReceiveAdEvent;

@@ -1,95 +1,63 @@
 // Stand-in for the prime31 Chartboost Android plugin: the members src/BannerChartBoostAndroid.cs
 // uses, written from that caller. It caches an interstitial or a rewarded video per location when
-// asked (reporting the cache), and showing a cached one uses it up and reports its finish (a
-// rewarded video reports its completion first). Nothing is drawn. Every answer is raised
-// synchronously inside the call.
+// asked (reporting the cache); showing a cached one uses it up and reports its finish, a rewarded
+// video its completion first. Nothing is drawn. Every answer is raised inside the call.
 using System;
 using System.Collections.Generic;
 
 public static class ChartboostAndroid
 {
-	/// <summary>The reward reported when a rewarded video completes.</summary>
-	public const int RewardAmount = 1;
-
-	const string FinishReason = "closed";
-
-	static readonly HashSet<string> cachedInterstitials = new HashSet<string>();
-	static readonly HashSet<string> cachedRewardedVideos = new HashSet<string>();
-	static bool initialized;
-
-	/// <summary>For tests to read: init has been called.</summary>
-	public static bool IsInitialized
-	{
-		get { return initialized; }
-	}
+	static readonly HashSet<string> interstitials = new HashSet<string>();
+	static readonly HashSet<string> videos = new HashSet<string>();
 
 	public static void init(string appId, string appSignature, bool shouldRequestInterstitialsInFirstSession)
 	{
-		initialized = true;
 	}
 
 	public static void cacheInterstitial(string location)
 	{
-		cachedInterstitials.Add(Key(location));
-		ChartboostAndroidManager.RaiseDidCacheInterstitial(location);
+		interstitials.Add(location);
+		ChartboostAndroidManager.RaiseCached(location, false);
 	}
 
 	public static bool hasCachedInterstitial(string location)
 	{
-		return cachedInterstitials.Contains(Key(location));
+		return interstitials.Contains(location);
 	}
 
-	/// <summary>Shows the cached interstitial, which is then no longer cached; with none cached, reports a failure to load.</summary>
 	public static void showInterstitial(string location)
 	{
-		if (!cachedInterstitials.Remove(Key(location)))
-		{
-			ChartboostAndroidManager.RaiseDidFailToCacheInterstitial(location, "No interstitial cached for this location.");
-			return;
-		}
-		ChartboostAndroidManager.RaiseDidFinishInterstitial(location, FinishReason);
+		if (interstitials.Remove(location))
+			ChartboostAndroidManager.RaiseFinished(location, false);
 	}
 
 	public static void cacheRewardedVideo(string location)
 	{
-		cachedRewardedVideos.Add(Key(location));
-		ChartboostAndroidManager.RaiseDidCacheRewardedVideo(location);
+		videos.Add(location);
+		ChartboostAndroidManager.RaiseCached(location, true);
 	}
 
 	public static bool hasCachedRewardedVideo(string location)
 	{
-		return cachedRewardedVideos.Contains(Key(location));
+		return videos.Contains(location);
 	}
 
-	/// <summary>Shows the cached video, which is then no longer cached: reports its completion, then its finish.</summary>
 	public static void showRewardedVideo(string location)
 	{
-		if (!cachedRewardedVideos.Remove(Key(location)))
-		{
-			ChartboostAndroidManager.RaiseDidFailToLoadRewardedVideo(location, "No rewarded video cached for this location.");
-			return;
-		}
-		ChartboostAndroidManager.RaiseDidCompleteRewardedVideo(RewardAmount);
-		ChartboostAndroidManager.RaiseDidFinishRewardedVideo(location, FinishReason);
+		if (videos.Remove(location))
+			ChartboostAndroidManager.RaiseFinished(location, true);
 	}
 
-	/// <summary>Test hook (only a test's own call may use this): nothing cached, not initialized. Listeners stay.</summary>
+	/// <summary>Test hook: nothing cached.</summary>
 	public static void ResetState()
 	{
-		cachedInterstitials.Clear();
-		cachedRewardedVideos.Clear();
-		initialized = false;
-	}
-
-	static string Key(string location)
-	{
-		return location ?? "";
+		interstitials.Clear();
+		videos.Clear();
 	}
 }
 
 public static class ChartboostAndroidManager
 {
-	// Every event the caller subscribes to; some are never raised here.
 #pragma warning disable 0067
 	public static event Action<string> didCacheInterstitialEvent;
 	public static event Action<string, string> didFailToCacheInterstitialEvent;
@@ -104,45 +72,19 @@ public static class ChartboostAndroidManager
 	public static event Action<string> didFailToLoadUrlEvent;
 #pragma warning restore 0067
 
-	internal static void RaiseDidCacheInterstitial(string location)
+	internal static void RaiseCached(string location, bool video)
 	{
-		if (didCacheInterstitialEvent != null)
-			didCacheInterstitialEvent(location);
+		Action<string> e = video ? didCacheRewardedVideoEvent : didCacheInterstitialEvent;
+		if (e != null)
+			e(location);
 	}
 
-	internal static void RaiseDidFailToCacheInterstitial(string location, string error)
+	internal static void RaiseFinished(string location, bool video)
 	{
-		if (didFailToCacheInterstitialEvent != null)
-			didFailToCacheInterstitialEvent(location, error);
-	}
-
-	internal static void RaiseDidFinishInterstitial(string location, string reason)
-	{
-		if (didFinishInterstitialEvent != null)
-			didFinishInterstitialEvent(location, reason);
-	}
-
-	internal static void RaiseDidCacheRewardedVideo(string location)
-	{
-		if (didCacheRewardedVideoEvent != null)
-			didCacheRewardedVideoEvent(location);
-	}
-
-	internal static void RaiseDidFailToLoadRewardedVideo(string location, string error)
-	{
-		if (didFailToLoadRewardedVideoEvent != null)
-			didFailToLoadRewardedVideoEvent(location, error);
-	}
-
-	internal static void RaiseDidFinishRewardedVideo(string location, string reason)
-	{
-		if (didFinishRewardedVideoEvent != null)
-			didFinishRewardedVideoEvent(location, reason);
-	}
-
-	internal static void RaiseDidCompleteRewardedVideo(int reward)
-	{
-		if (didCompleteRewardedVideoEvent != null)
-			didCompleteRewardedVideoEvent(reward);
+		if (video && didCompleteRewardedVideoEvent != null)
+			didCompleteRewardedVideoEvent(1);
+		Action<string, string> e = video ? didFinishRewardedVideoEvent : didFinishInterstitialEvent;
+		if (e != null)
+			e(location, "closed");
 	}
 }
