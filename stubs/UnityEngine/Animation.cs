@@ -125,11 +125,6 @@ namespace UnityEngine
 			return new List<AnimationState>(states.Values).GetEnumerator();
 		}
 
-		public int GetClipCount()
-		{
-			return states.Count;
-		}
-
 		/// <summary>Plays the default clip from the time its state holds; other states stop.</summary>
 		public bool Play()
 		{

@@ -53,7 +53,6 @@ namespace UnityEngine
 		public float volume = 1;
 		public bool loop;
 		public bool mute;
-		public bool playOnAwake = true;
 		bool playing;
 		float playTime;
 
@@ -99,20 +98,16 @@ namespace UnityEngine
 			volume = source.volume;
 			loop = source.loop;
 			mute = source.mute;
-			playOnAwake = source.playOnAwake;
 		}
 	}
 
 	/// <summary>The device stand-in: while recording it writes the host's queued samples (silence when none) into a looping clip.</summary>
 	public static class Microphone
 	{
-		internal const string DeviceName = "Stand-in microphone";
 		static AudioClip recording;
 		static int position;
 		static float carry;
 		internal static readonly Queue<float> input = new Queue<float>();
-
-		public static string[] devices { get { return new string[] { DeviceName }; } }
 
 		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
 		{

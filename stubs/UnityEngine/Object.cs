@@ -151,11 +151,6 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return owner.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return owner.GetComponents<T>();
@@ -169,11 +164,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName)
 		{
 			owner.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			owner.SendMessage(methodName, value);
 		}
 
 		/// <summary>Engine components advance here once a frame while active and enabled.</summary>
@@ -200,11 +190,6 @@ namespace UnityEngine
 				isEnabled = value;
 				PlayerLoop.OnEnabledChanged(this);
 			}
-		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return isEnabled && owner.activeInHierarchy; }
 		}
 	}
 

@@ -19,23 +19,13 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return originValue; } }
 		public Vector3 direction { get { return directionValue; } }
-
-		public Vector3 GetPoint(float distance)
-		{
-			return originValue + directionValue * distance;
-		}
 	}
 
 	public struct RaycastHit
 	{
 		internal Collider hitCollider;
-		internal float hitDistance;
-		internal Vector3 hitPoint;
 
 		public Collider collider { get { return hitCollider; } }
-		public float distance { get { return hitDistance; } }
-		public Vector3 point { get { return hitPoint; } }
-		public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
 	}
 
 	public class Collider : Component
@@ -268,8 +258,6 @@ namespace UnityEngine
 				{
 					best = d;
 					hitInfo.hitCollider = c;
-					hitInfo.hitDistance = d;
-					hitInfo.hitPoint = ray.GetPoint(d);
 				}
 			}
 			return hitInfo.hitCollider != null;

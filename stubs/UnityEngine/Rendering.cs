@@ -42,12 +42,6 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name)
-		{
-			Shader shader = new Shader();
-			shader.name = name;
-			return shader;
-		}
 	}
 
 	public class Material : Object

@@ -18,7 +18,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
 
@@ -65,9 +65,5 @@ namespace UnityEngine
 		public string error { get { return errorText; } }
 		public byte[] bytes { get { return body; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(body); } }
-
-		public void Dispose()
-		{
-		}
 	}
 }
