@@ -23,10 +23,7 @@ public class DragGamesTests
 			Scene.Obj("PROGRESS-FAIL", root).AddComponent<ProgressBar>();
 			build(game, root);
 		};
-		Game.SetCurrLevel(LEVELS.GetLevel(id));
-		PlayerLoop.LoadScene(id);
-		PlayerLoop.Run(1);
-		PlayerLoop.Tap(Find("button-start"));
+		Scene.StartLevel(id);
 	}
 
 	static GameObject Find(string name, string parent = null)

@@ -26,28 +26,14 @@ public class LevelTests
 		};
 	}
 
-	static GameObject Child(string objName, string child)
-	{
-		return ObjBase.findWithNameDeep(GameObject.Find(objName), child);
-	}
-
 	static string Text(string objName, string child)
 	{
-		return Child(objName, child).GetComponent<ObjectText>().txt;
+		return Scene.Child(objName, child).GetComponent<ObjectText>().txt;
 	}
 
 	static string Picture(string objName, string child)
 	{
-		return Child(objName, child).GetComponent<SpriteTextureMap2D>().pictureName;
-	}
-
-	/// <summary>Opens the level as ROOT's navigation does and taps the intro's start button.</summary>
-	static void Start(string levelId)
-	{
-		Game.SetCurrLevel(LEVELS.GetLevel(levelId));
-		PlayerLoop.LoadScene(levelId);
-		PlayerLoop.Run(1);
-		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
+		return Scene.Child(objName, child).GetComponent<SpriteTextureMap2D>().pictureName;
 	}
 
 	[Fact]
@@ -58,7 +44,7 @@ public class LevelTests
 		PlayerLoop.Run(1);
 		Assert.Equal("ВО ДВОРЕ", Text("MENU-INTRO(Clone)", "txt-title"));
 		Assert.Contains("\n", Text("MENU-INTRO(Clone)", "txt-info"));
-		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
+		PlayerLoop.Tap(Scene.Child("MENU-INTRO(Clone)", "button-start"));
 		Assert.Null(GameObject.Find("MENU-INTRO(Clone)"));
 
 		PlayerLoop.Run(10);
@@ -73,13 +59,13 @@ public class LevelTests
 		Assert.Equal("star-full.png", Picture("MENU-WIN(Clone)", "star-2"));
 		Assert.Equal("star-empty.png", Picture("MENU-WIN(Clone)", "star-3"));
 		Assert.Equal("время: 40 сек", Text("MENU-WIN(Clone)", "txt-result"));
-		Assert.True(Child("MENU-WIN(Clone)", "button-replay").activeSelf);
+		Assert.True(Scene.Child("MENU-WIN(Clone)", "button-replay").activeSelf);
 	}
 
 	[Fact]
 	public void TimeRunningOutFailsTheLevel()
 	{
-		Start("scene-1A");
+		Scene.StartLevel("scene-1A");
 		PlayerLoop.Run(181);
 		Assert.NotNull(GameObject.Find("MENU-FAIL(Clone)"));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-1A"));
@@ -89,41 +75,41 @@ public class LevelTests
 	[Fact]
 	public void AfterTheResultNextReplayAndMainLeadOn()
 	{
-		Start("scene-0A");
+		Scene.StartLevel("scene-0A");
 		PlayerLoop.Tap(GameObject.Find("target"));
 		PlayerLoop.Run(1.1f);
-		PlayerLoop.Tap(Child("MENU-WIN(Clone)", "button-next"));
+		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-next"));
 		Assert.True(Scene.Until(() => Application.loadedLevelName == "scene-1", 2));
 		Assert.True(Scene.Logged("Handheld.PlayFullScreenMovie: video-0.mp4"));
 
 		PlayerLoop.Run(1);
-		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
+		PlayerLoop.Tap(Scene.Child("MENU-INTRO(Clone)", "button-start"));
 		PlayerLoop.Tap(GameObject.Find("target"));
 		PlayerLoop.Run(1.1f);
-		PlayerLoop.Tap(Child("MENU-WIN(Clone)", "button-replay"));
+		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-replay"));
 		Assert.True(Scene.Until(() => Scene.Logged("Application.LoadLevel: scene-1"), 2));
 		PlayerLoop.Step();
 		Assert.Equal(LEVELS.GetLevel("scene-1"), Game.GetCurrLevel());
 
 		PlayerLoop.Run(1);
-		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
+		PlayerLoop.Tap(Scene.Child("MENU-INTRO(Clone)", "button-start"));
 		PlayerLoop.Tap(GameObject.Find("target"));
 		PlayerLoop.Run(1.1f);
-		PlayerLoop.Tap(Child("MENU-WIN(Clone)", "button-next"));
+		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-next"));
 		Assert.True(Scene.Until(() => Application.loadedLevelName == "iap", 2));
 
 		Fresh();
-		Start("scene-0A");
+		Scene.StartLevel("scene-0A");
 		PlayerLoop.Tap(GameObject.Find("target"));
 		PlayerLoop.Run(1.1f);
-		PlayerLoop.Tap(Child("MENU-WIN(Clone)", "button-main"));
+		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-main"));
 		Assert.True(Scene.Until(() => Application.loadedLevelName == "index", 2));
 	}
 
 	[Fact]
 	public void PauseStopsTheClock()
 	{
-		Start("scene-1A");
+		Scene.StartLevel("scene-1A");
 		PlayerLoop.Run(10);
 		PlayerLoop.KeyDown(KeyCode.Escape);
 		PlayerLoop.Step();
@@ -143,17 +129,17 @@ public class LevelTests
 	[Fact]
 	public void UntimedWinGivesOneStarAndAFastTimedWinThreeWithoutReplay()
 	{
-		Start("scene-2");
+		Scene.StartLevel("scene-2");
 		PlayerLoop.Tap(GameObject.Find("target"));
 		Assert.Equal(1, ACCOUNT.GetStars("scene-2"));
 
 		Fresh();
-		Start("scene-1A");
+		Scene.StartLevel("scene-1A");
 		PlayerLoop.Run(10);
 		PlayerLoop.Tap(GameObject.Find("target"));
 		PlayerLoop.Run(1.1f);
 		Assert.Equal(3, ACCOUNT.GetStars("scene-1A"));
-		Assert.False(Child("MENU-WIN(Clone)", "button-replay").activeSelf);
+		Assert.False(Scene.Child("MENU-WIN(Clone)", "button-replay").activeSelf);
 	}
 
 	[Fact]
@@ -176,17 +162,17 @@ public class LevelTests
 		PlayerLoop.Step();
 		Assert.Equal("star-full.png", Picture("replay", "star-2"));
 		Assert.Equal("star-empty.png", Picture("replay", "star-3"));
-		Assert.False(Child("replay", "button-replay").activeSelf);
-		Assert.Equal(0, Child("replay", "button-next").transform.position.x);
-		PlayerLoop.Tap(Child("replay", "button-next"));
+		Assert.False(Scene.Child("replay", "button-replay").activeSelf);
+		Assert.Equal(0, Scene.Child("replay", "button-next").transform.position.x);
+		PlayerLoop.Tap(Scene.Child("replay", "button-next"));
 		Assert.Equal("next", done);
 		Assert.Null(GameObject.Find("replay"));
 
 		PlayerLoop.LoadScene("replay");
 		menu.Init(1, () => done = "replay", () => done = "next");
 		PlayerLoop.Step();
-		Assert.Equal(200, Child("replay", "button-next").transform.position.x);
-		PlayerLoop.Tap(Child("replay", "button-replay"));
+		Assert.Equal(200, Scene.Child("replay", "button-next").transform.position.x);
+		PlayerLoop.Tap(Scene.Child("replay", "button-replay"));
 		Assert.Equal("replay", done);
 	}
 
@@ -215,7 +201,7 @@ public class LevelTests
 	[Fact]
 	public void ResultTimeShowsMinutes()
 	{
-		Start("scene-1A");
+		Scene.StartLevel("scene-1A");
 		PlayerLoop.Run(75);
 		PlayerLoop.Tap(GameObject.Find("target"));
 		PlayerLoop.Run(1.1f);

@@ -24,15 +24,7 @@ public class MovingGames1Tests
 			Scene.Obj("button-right", root, 400, -330, 80).AddComponent<BoxCollider>();
 			build(root, game);
 		};
-		Game.SetCurrLevel(LEVELS.GetLevel(levelId));
-		PlayerLoop.LoadScene(levelId);
-		PlayerLoop.Run(1);
-		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
-	}
-
-	static GameObject Child(string objName, string child)
-	{
-		return ObjBase.findWithNameDeep(GameObject.Find(objName), child);
+		Scene.StartLevel(levelId);
 	}
 
 	static float Count(string bar)
@@ -66,7 +58,7 @@ public class MovingGames1Tests
 	{
 		Assert.Equal(stars, ACCOUNT.GetStars(levelId));
 		Assert.True(Scene.Until(() => GameObject.Find(menu) != null, 1.5f));
-		Assert.Equal(result, Child(menu, "txt-result").GetComponent<ObjectText>().txt);
+		Assert.Equal(result, Scene.Child(menu, "txt-result").GetComponent<ObjectText>().txt);
 	}
 
 	// GameItemsCatch: balls fall from x -100 or 100; the catcher hangs under the jumper at x 0.
@@ -123,8 +115,8 @@ public class MovingGames1Tests
 		foreach (int stars in new[] { 2, 1 })
 		{
 			Ball(false);
-			Assert.Equal("star-full.png", Child("INTERFACE", "star-" + stars).GetComponent<SpriteTextureMap2D>().pictureName);
-			Assert.Equal("star-empty.png", Child("INTERFACE", "star-" + (stars + 1)).GetComponent<SpriteTextureMap2D>().pictureName);
+			Assert.Equal("star-full.png", Scene.Child("INTERFACE", "star-" + stars).GetComponent<SpriteTextureMap2D>().pictureName);
+			Assert.Equal("star-empty.png", Scene.Child("INTERFACE", "star-" + (stars + 1)).GetComponent<SpriteTextureMap2D>().pictureName);
 		}
 		Ball(false);
 		Assert.Equal(0, GameObject.Find("INTERFACE").GetComponent<Interface>().progressValue);
@@ -255,7 +247,7 @@ public class MovingGames1Tests
 			Press(target > X("WALKER"), keys);
 		Assert.Equal(target, X("WALKER"), 1);
 		Assert.True(Scene.Until(() => Count("PROGRESS") > round, 2));
-		Assert.Equal(place, Child("EXPLOSIONS", stone.name.Replace("stone", "explosion")).transform.position.x);
+		Assert.Equal(place, Scene.Child("EXPLOSIONS", stone.name.Replace("stone", "explosion")).transform.position.x);
 	}
 
 	[Fact]

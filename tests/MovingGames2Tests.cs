@@ -29,10 +29,7 @@ public class MovingGames2Tests
 				bar.AddComponent<ProgressBar>();
 			Scene.Obj("PROGRESS-FAIL", root, 0, 300).AddComponent<ProgressBar>();
 		};
-		Game.SetCurrLevel(LEVELS.GetLevel(id));
-		PlayerLoop.LoadScene(id);
-		PlayerLoop.Run(1);
-		PlayerLoop.Tap(ObjBase.findWithNameDeep(GameObject.Find("MENU-INTRO(Clone)"), "button-start"));
+		Scene.StartLevel(id);
 	}
 
 	static GameObject Box(string name, GameObject parent, float x, float y, float size, string tag = "Untagged")

@@ -115,4 +115,19 @@ static class Scene
 			Obj("item-" + i, items, 250 * (i - 2) + 100, 150, 200).AddComponent<BoxCollider>();
 		return main;
 	}
+
+	/// <summary>The named descendant of the named object.</summary>
+	public static GameObject Child(string objName, string child)
+	{
+		return ObjBase.findWithNameDeep(GameObject.Find(objName), child);
+	}
+
+	/// <summary>Opens the level as ROOT's navigation does, lets the fade pass and taps the intro's start.</summary>
+	public static void StartLevel(string levelId)
+	{
+		Game.SetCurrLevel(LEVELS.GetLevel(levelId));
+		PlayerLoop.LoadScene(levelId);
+		PlayerLoop.Run(1);
+		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
+	}
 }

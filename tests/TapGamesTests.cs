@@ -21,27 +21,19 @@ public class TapGamesTests
 			game = root.AddComponent<T>();
 			build(root, game);
 		};
-		Game.SetCurrLevel(LEVELS.GetLevel(levelId));
-		PlayerLoop.LoadScene(levelId);
-		PlayerLoop.Run(1);
-		PlayerLoop.Tap(Child("MENU-INTRO(Clone)", "button-start"));
+		Scene.StartLevel(levelId);
 		return game;
-	}
-
-	static GameObject Child(string objName, string child)
-	{
-		return ObjBase.findWithNameDeep(GameObject.Find(objName), child);
 	}
 
 	static void AssertStars(int stars, string objName = "MENU-WIN(Clone)")
 	{
 		for (int i = 1; i <= 3; i++)
-			Assert.Equal(i <= stars ? "star-full.png" : "star-empty.png", Child(objName, "star-" + i).GetComponent<SpriteTextureMap2D>().pictureName);
+			Assert.Equal(i <= stars ? "star-full.png" : "star-empty.png", Scene.Child(objName, "star-" + i).GetComponent<SpriteTextureMap2D>().pictureName);
 	}
 
 	static string Result()
 	{
-		return Child("MENU-WIN(Clone)", "txt-result").GetComponent<ObjectText>().txt;
+		return Scene.Child("MENU-WIN(Clone)", "txt-result").GetComponent<ObjectText>().txt;
 	}
 
 	static void Build(GameObject root, string name, float x, float y, float size)
@@ -328,7 +320,7 @@ public class TapGamesTests
 	public void SawTreeSwipesOnTheWorkerSawUntilTheTreeFallsAndWin()
 	{
 		Open<GameSawTree>("scene-9", BuildSaw);
-		GameObject dust = Child("OPILKI", "dust");
+		GameObject dust = Scene.Child("OPILKI", "dust");
 		PlayerLoop.PointerDown(pointer = PlayerLoop.ScreenPoint(GameObject.Find("WORKER")));
 		PlayerLoop.Step();
 		Swipe(30, 5);
