@@ -200,10 +200,13 @@ public class ObjBase : MonoBehaviour
 		anim.clip = clip;
 	}
 
+	/// <summary>
+	/// Sets the playback speed of the default clip; 0 freezes it.
+	/// </summary>
 	public static void SetAnimationSpeed(Animation anim, float speed)
 	{
-		foreach (AnimationState state in anim)
-			state.speed = speed;
+		SetAnimation(anim, anim.clip);
+		anim[anim.clip.name].speed = speed;
 	}
 
 	/// <summary>

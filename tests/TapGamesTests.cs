@@ -295,8 +295,11 @@ public class TapGamesTests
 		saw.clip = saw.GetClip("saw");
 		Scene.Obj("dust", Scene.Obj("OPILKI", root, 0, -100).AddComponent<ObjectParticle>().gameObject).AddComponent<MeshRenderer>();
 		GameObject tree = Scene.Obj("TREE", root, 300, 0, 200);
-		tree.AddComponent<Animation>();
-		tree.AddComponent<ObjectAnimationPlayer>().clips = new[] { Scene.Anim("falling"), Scene.Anim("fallen") };
+		AnimationClip[] treeClips = { Scene.Anim("falling"), Scene.Anim("fallen") };
+		Animation treeAnim = tree.AddComponent<Animation>();
+		foreach (AnimationClip clip in treeClips)
+			treeAnim.AddClip(clip, clip.name);
+		tree.AddComponent<ObjectAnimationPlayer>().clips = treeClips;
 	}
 
 	static Vector2 pointer;

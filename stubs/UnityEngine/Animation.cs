@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: legacy Animation. Clips are art and move nothing here; the
 // states keep their time, speed and length, and a non-looping clip stops at its end.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -70,7 +69,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public WrapMode wrapMode;
@@ -117,12 +116,6 @@ namespace UnityEngine
 		{
 			AnimationState state = this[name];
 			return state == null ? null : state.clipValue;
-		}
-
-		/// <summary>The states, as foreach over an Animation gives them in Unity.</summary>
-		public IEnumerator GetEnumerator()
-		{
-			return new List<AnimationState>(states.Values).GetEnumerator();
 		}
 
 		/// <summary>Plays the default clip from the time its state holds; other states stop.</summary>
