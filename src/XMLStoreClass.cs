@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class XMLStoreClass
 {
-	private const string KEY = "bibi-store-7f3a9c51e2d84b06";
+	private const string KEY = "profile-store-7f3a9c51e2d84b06";
 
 	/// <summary>
 	/// Writable save folder, ending with the directory separator.
