@@ -23,7 +23,7 @@ public class ObjBase : MonoBehaviour
 
 	/// <summary>
 	/// Creates ROOT on first use and starts what lives with it: the darkness overlay, billing and
-	/// the ad providers.
+	/// the ad providers, which cache the first interstitial.
 	/// </summary>
 	protected void initROOT()
 	{
@@ -34,7 +34,7 @@ public class ObjBase : MonoBehaviour
 		ROOT.AddComponent<ROOT>();
 		PUBLIC.initDarkness();
 		IAB.Init();
-		BANNER.Init();
+		BANNER.RequestInterstitial();
 	}
 
 	/// <summary>

@@ -203,7 +203,6 @@ public class PurchaseTests
 		ACCOUNT.SetMicState(false);
 		Load("main");
 		ObjBase.ROOT.AddComponent<Spy>();
-		BANNER.RequestInterstitial();
 		Assert.Equal("main", TapLoads(Find("main", "button-other")));
 		Assert.Null(GameObject.Find("MENU-ENTER-CODE(Clone)"));
 		Assert.Equal("main", TapLoads(Find("main", "button-other")));
