@@ -5,7 +5,8 @@ using System.Collections.Generic;
 /// Listens to the microphone: a level above threshold starts a recording, silenceTime of quiet ends
 /// it, and the recording (named "voice") is played back through this object's AudioSource, after
 /// which listening goes on. It does not listen while its own AudioSource plays. StartSpeach plays
-/// any clip the same way; the callbacks report the recording and each clip's start and end.
+/// any clip the same way (a null clip is no speech); the callbacks report the recording and each
+/// clip's start and end.
 /// </summary>
 public class VoiceCatch : ObjBase
 {
@@ -72,6 +73,8 @@ public class VoiceCatch : ObjBase
 
 	public void StartSpeach(AudioClip clip)
 	{
+		if (clip == null)
+			return;
 		AudioSource source = getSource();
 		source.clip = clip;
 		source.Play();

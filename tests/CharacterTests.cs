@@ -159,10 +159,16 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void MicrophoneButtonStopsAndStartsListeningAndRenameStartsAMeeting()
+	public void OnAFreshProfileTheMicrophoneButtonStartsAndStopsListeningAndRenameStartsAMeeting()
 	{
-		StartMain(true, Scene.Clip("name", 1));
-		Assert.True(Plays("myname"));
+		StartMain(false);
+		Assert.True(Plays("hallo"));
+		Assert.True(Scene.Until(() => Playing() == null));
+		Say(1);
+		PlayerLoop.Run(1);
+		PlayerLoop.Tap(GameObject.Find("button-micro"));
+		Assert.True(Scene.Until(() => Playing() != null, main.delayIdleMax));
+		Assert.StartsWith("speach-", Playing());
 		Assert.True(Scene.Until(() => Playing() == null));
 		Say(1);
 		Assert.True(Plays("voice"));

@@ -101,12 +101,13 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>The device stand-in: while recording it writes the host's queued samples (silence when none) into a looping clip.</summary>
+	/// <summary>The device stand-in: while recording it writes the host's queued samples (silence when none) into a looping clip; while nothing records, the samples a frame's time covers are gone.</summary>
 	public static class Microphone
 	{
 		static AudioClip recording;
 		static int position;
 		static float carry;
+		const int DEVICE_FREQUENCY = 44100;
 		internal static readonly Queue<float> input = new Queue<float>();
 
 		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
@@ -146,15 +147,15 @@ namespace UnityEngine
 
 		internal static void Capture(float deltaTime)
 		{
-			if (recording == null)
-				return;
-			carry += deltaTime * recording.frequency;
+			carry += deltaTime * (recording == null ? DEVICE_FREQUENCY : recording.frequency);
 			int count = (int)carry;
 			carry -= count;
 			float[] one = new float[1];
 			for (int i = 0; i < count; i++)
 			{
 				one[0] = input.Count > 0 ? input.Dequeue() : 0f;
+				if (recording == null)
+					continue;
 				recording.SetData(one, position);
 				position = (position + 1) % recording.samples;
 			}
