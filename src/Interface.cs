@@ -68,4 +68,13 @@ public class Interface : ObjBase
 		if (sign != null)
 			sign.SetActive(paused);
 	}
+
+	/// <summary>
+	/// Going away with its level while paused, the HUD gives its pause back.
+	/// </summary>
+	void OnDestroy()
+	{
+		if (paused)
+			Game.pauseCount--;
+	}
 }

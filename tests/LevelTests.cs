@@ -124,6 +124,16 @@ public class LevelTests
 		Assert.Equal("star-full.png", Picture("INTERFACE", "star-3"));
 		PlayerLoop.Tap(GameObject.Find("target"));
 		Assert.Equal(3, ACCOUNT.GetStars("scene-1A"));
+
+		Fresh();
+		Scene.StartLevel("scene-0A");
+		PlayerLoop.KeyDown(KeyCode.Escape);
+		PlayerLoop.Step();
+		PlayerLoop.Tap(GameObject.Find("target"));
+		PlayerLoop.Run(1.1f);
+		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-next"));
+		Assert.True(Scene.Until(() => Application.loadedLevelName == "scene-1", 2));
+		Assert.Equal(0, Game.pauseCount);
 	}
 
 	[Fact]
