@@ -53,7 +53,8 @@ public class ROOT : ObjBase
 
 	/// <summary>
 	/// A level opens only in the full version or when it is free; otherwise the purchase screen
-	/// opens. With no level to open the main menu comes back.
+	/// opens. With no level to open the main menu comes back. The quest that holds the opened level
+	/// becomes the current one.
 	/// </summary>
 	private void openLevel(RecordLevel level)
 	{
@@ -62,6 +63,9 @@ public class ROOT : ObjBase
 		else if (ACCOUNT.IsFull() || LEVELS.IsFreeLevel(level.id))
 		{
 			Game.SetCurrLevel(level);
+			foreach (RecordQuest quest in LEVELS.GetQuests())
+				if (LEVELS.QuestHasLevel(quest, level.id))
+					Game.SetCurrQuest(quest);
 			Application.LoadLevel(level.visual);
 		}
 		else

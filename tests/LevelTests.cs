@@ -104,6 +104,16 @@ public class LevelTests
 		PlayerLoop.Run(1.1f);
 		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-main"));
 		Assert.True(Scene.Until(() => Application.loadedLevelName == "index", 2));
+
+		Fresh();
+		GoogleIAB.SetOwned(IAB.ID0);
+		Game.SetCurrQuest(LEVELS.GetQuest(0));
+		Scene.StartLevel(LEVELS.GetLevel(7).id);
+		PlayerLoop.Tap(GameObject.Find("target"));
+		PlayerLoop.Run(1.1f);
+		PlayerLoop.Tap(Scene.Child("MENU-WIN(Clone)", "button-next"));
+		Assert.True(Scene.Until(() => Application.loadedLevelName == LEVELS.GetLevel(8).visual, 2));
+		Assert.Equal("game-2", Game.GetCurrQuest().id);
 	}
 
 	[Fact]
