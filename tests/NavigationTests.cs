@@ -167,6 +167,7 @@ public class NavigationTests
 		}
 		Assert.Single(Find("main").GetComponentsInChildren<MenuExit>(true));
 		Assert.False(voice.IsCatching());
+		Assert.Equal("", TapLoads(Find("item-1")));
 		PlayerLoop.Tap(Find("MENU-EXIT(Clone)", "button-no"));
 		Assert.Null(Find("MENU-EXIT(Clone)"));
 		Assert.True(voice.IsCatching());
