@@ -2,6 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the object's clips by index (0 the normal loop, 1 the special one, as its scenes set them).
+/// The speed set is the normal loop's.
 /// </summary>
 public class ObjectAnimationPlayer : ObjBase
 {
@@ -32,7 +33,7 @@ public class ObjectAnimationPlayer : ObjBase
 
 	public void SetAnimationSpeed(float speed)
 	{
-		SetAnimationSpeed(getAnimation(), speed);
+		getAnimation()[clips[0].name].speed = speed;
 	}
 
 	private Animation getAnimation()

@@ -67,7 +67,8 @@ public class MovingGames2Tests
 		o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 	}
 
-	// Lanes at y -150, 0, 150; one segment a second, each with an item in lane 1 and two close stones in lane 2.
+	// Lanes at y -150, 0, 150; one segment a second, each with an item in lane 1 and two close stones in lane 2;
+	// a hit on the first stone plays the hit clip past the next step.
 	static ObjectAnimationPlayer Harvest(float walkerY)
 	{
 		Open<GameRunHarvest>("scene-10", (g, root) =>
@@ -77,9 +78,10 @@ public class MovingGames2Tests
 			g.onObstacleAudios = new AudioClip[1];
 			g.segsSpeedMin = g.segsSpeedMax = 1000;
 			g.walkerMoveTime = 0.1f;
+			g.walkerSpeedRateMin = 1.5f;
 			g.itemsCountMax = 3;
 			g.failCountMax = 2;
-			Scene.Obj("WALKER", root, 0, walkerY, 100).AddComponent<ObjectAnimationPlayer>().clips = new[] { Loop("walk"), Scene.Anim("hit", 0.5f) };
+			Scene.Obj("WALKER", root, 0, walkerY, 100).AddComponent<ObjectAnimationPlayer>().clips = new[] { Loop("walk"), Scene.Anim("hit", 0.8f) };
 			GameObject seg = Scene.Obj("seg", Scene.Obj("SEGMENTS", root));
 			Scene.Obj("item", seg, 500, 0, 40).tag = "ITEM";
 			Scene.Obj("stone", seg, 250, 150, 40).tag = "OBSTACLE";
@@ -98,8 +100,10 @@ public class MovingGames2Tests
 		PlayerLoop.Run(0.3f);
 		Assert.Equal(150, walker.transform.localPosition.y, 3);
 		Assert.Equal(1, walker.GetPlayingIndex());
-		PlayerLoop.Run(0.5f);
+		PlayerLoop.Run(0.8f);
 		Assert.Equal(0, walker.GetPlayingIndex());
+		Assert.Equal(1, walker.GetComponent<Animation>()["hit"].speed);
+		Assert.Equal(1.5f, walker.GetComponent<Animation>()["walk"].speed);
 		Assert.Equal(2, Count("PROGRESS-FAIL"));
 		PlayerLoop.Tap(Deep("button-down"));
 		PlayerLoop.Run(0.2f);
