@@ -76,8 +76,17 @@ public class AnimatedSprite : TouchObject {
 	{
 		isLoopDelay = false;
 		lastCaderTime = Time.time;
-		// Clamped to the frame range, so a step past either end stays on the end frame.
-		currCader = Mathf.Min(lastCader, Mathf.Max(firstCader, (currCader+dir)));
+		// Clamped to the frame range, so a step past either end stays on the end frame; a loop
+		// restarts from the first frame once the last one has been shown.
+		if(loop && !frontAndBack && currCader == lastCader)
+		{
+			currCader = firstCader;
+			isLoopDelay = true;
+		}
+		else
+		{
+			currCader = Mathf.Min(lastCader, Mathf.Max(firstCader, (currCader+dir)));
+		}
         if(goLoop)
 		{
 			if(onLoopMessage != null)
@@ -88,8 +97,9 @@ public class AnimatedSprite : TouchObject {
 		}
 
         
-		// At the last frame, a bounce reverses direction. Otherwise playback stops, or jumps to
-		// the first frame and waits loopDelay. goLoop makes the next switch send onLoopMessage.
+		// At the last frame, a bounce reverses direction. Otherwise playback stops, or the next
+		// switch goes to the first frame, which waits loopDelay. goLoop makes the next switch send
+		// onLoopMessage.
 		if(currCader == lastCader)
 		{
 			if(frontAndBack)
@@ -101,11 +111,6 @@ public class AnimatedSprite : TouchObject {
 				if(!loop)
 				{
 					dir = 0;
-				}
-				else
-				{
-					currCader = firstCader;
-					isLoopDelay = true;
 				}
 				goLoop = true;
 			}

@@ -62,8 +62,17 @@ public class AnimatedSpriteCaders : TouchObject {
 	{
 		isLoopDelay = false;
 		lastCaderTime = Time.time;
-		// Clamped to the array bounds, so caders must hold at least one entry.
-		currIndex = Mathf.Min(caders.Length-1, Mathf.Max(0, (currIndex + dir)));
+		// Clamped to the array bounds, so caders must hold at least one entry; a loop restarts from
+		// the first entry once the last one has been shown.
+		if(loop && !frontAndBack && currIndex == caders.Length-1)
+		{
+			currIndex = 0;
+			isLoopDelay = true;
+		}
+		else
+		{
+			currIndex = Mathf.Min(caders.Length-1, Mathf.Max(0, (currIndex + dir)));
+		}
 		if(currIndex == caders.Length-1)
 		{
 			if(frontAndBack)
@@ -74,11 +83,6 @@ public class AnimatedSpriteCaders : TouchObject {
             {
                 dir = 0;
             }
-			else
-            {
-                currIndex = 0;
-				isLoopDelay = true;
-			}
 		}
 		if(currIndex == 0 && dir < 0)
 		{

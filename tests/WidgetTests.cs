@@ -168,12 +168,13 @@ public class WidgetTests
 	public void LoopingSpriteStartsOnItsMessageAnnouncesItsLoopAndStopsOnItsMessage()
 	{
 		AnimatedSprite sun = null;
-		AnimatedSpriteCaders fish = null;
+		AnimatedSpriteCaders fish = null, worm = null;
 		Load(r =>
 		{
 			sun = Scene.Obj("sun", r).AddComponent<AnimatedSprite>();
 			sun.cadersName = "sun-";
 			sun.lastCader = 3;
+			sun.caderDelay = 0.5f;
 			sun.frontAndBack = false;
 			sun.loop = true;
 			sun.loopDelay = 1;
@@ -184,6 +185,11 @@ public class WidgetTests
 			fish.cadersName = "fish-";
 			fish.caders = new[] { 1, 3, 2 };
 			fish.startMessage = "SUN-LOOP";
+			worm = Scene.Obj("worm", r).AddComponent<AnimatedSpriteCaders>();
+			worm.cadersName = "worm-";
+			worm.caders = new[] { 1, 3, 2 };
+			worm.frontAndBack = false;
+			worm.loop = worm.startOnAwake = true;
 			GameObject halt = Scene.Obj("halt", r, 200, 0, 80);
 			halt.AddComponent<BoxCollider>();
 			halt.AddComponent<TouchObject>().onTapMessage = "HALT";
@@ -193,7 +199,8 @@ public class WidgetTests
 
 		Assert.Equal("fish-3.png fish-2.png fish-3.png fish-1.png", Shown(1.5f, () => Picture(fish)));
 		Assert.False(fish.isPlaying());
-		Assert.Equal("sun-1.png sun-2.png sun-1.png", Shown(1.2f, () => Picture(sun)));
+		Assert.Equal("sun-2.png sun-3.png sun-1.png", Shown(1.2f, () => Picture(sun)));
+		Assert.Contains("worm-3.png worm-2.png worm-1.png worm-3.png", Shown(0.5f, () => Picture(worm)));
 		PlayerLoop.Tap(GameObject.Find("halt"));
 		Assert.False(sun.isPlaying());
 		Assert.Equal("sun-1.png", Shown(2, () => Picture(sun)));
