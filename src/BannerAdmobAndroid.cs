@@ -47,7 +47,7 @@ public class BannerAdmobAndroid : BANNER
 	}
 
 	/// <summary>
-	/// Example: 720 px wide at 329.66 dpi in portrait gives 1440 by 180.
+	/// Example: 720 px wide at 329.66 dpi in portrait gives 720 by 180.
 	/// </summary>
 	void calcBannerSize()
 	{
@@ -56,7 +56,6 @@ public class BannerAdmobAndroid : BANNER
 		bannerW = Screen.width;
 		bannerH = getBannerH(Screen.width);
 		
-		bannerW *= scale;
 		bannerH *= scale;
 	}
 	
@@ -88,6 +87,7 @@ public class BannerAdmobAndroid : BANNER
 
 	public override void hideBanner() 
 	{	
+		lastRequestTime = -1;
 		if(visible)
 		{
 			AdMobAndroid.destroyBanner();

@@ -233,6 +233,7 @@ public class PurchaseTests
 		BANNER.provider = admob;
 
 		BANNER.Create();
+		Assert.Equal(Screen.width, BANNER.getSize().x);
 		PlayerLoop.Run(11);
 		Assert.True(BANNER.HasInterstitial());
 		Assert.Equal(new[] { false, true, false, true }, Enumerable.Range(0, 4).Select(i => BANNER.RequiredInterstitial()));
