@@ -130,7 +130,7 @@ public class Game : ObjBase {
 		// The level stays frozen until the darkness fade ends and calls Go.
 		freeze ();
 		PUBLIC.downDarkness (Go);
-		if (interfaceOn)
+		if (interfaceOn && currLevel != null)
 			outMenuIntro ();
 	}
 
@@ -199,8 +199,7 @@ public class Game : ObjBase {
 
 	private void outMenuIntro(){
         MenuStartEndGame menu = PUBLIC.OpenMenu("MENU-INTRO").GetComponent<MenuStartEndGame>();
-        // currLevel is dereferenced here before the null check on the next line, so the intro
-        // needs a level record.
+        // Start opens the intro only with a level record.
         menu.Init(currLevel.txt_title.getString(), null, currLevel.txt_intro.getString(), currLevel.audio_intro, 0);
 		menu.transform.parent = transform;
         // No ad check before the level at index 0.
@@ -245,7 +244,7 @@ public class Game : ObjBase {
         }
         if (m > 0) {
 			if (s < 10)
-				strSec = "0" + s.ToString (); 
+				strSec = "0" + strSec; 
 			if (dig)
 				strSec = m.ToString () + ":" + strSec;
 			else
@@ -331,9 +330,10 @@ public class Game : ObjBase {
 							outTime (currLevel.timeCooper - dt);
 						} else {
 							// Time ran out: started is cleared first so the failure fires only
-							// once.
+							// once, and finished so a later win message ends nothing.
 							outTime(0f);
 							started = false;
+							finished = true;
 							GameFail ();
 						}
 					}

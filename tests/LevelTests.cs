@@ -70,6 +70,24 @@ public class LevelTests
 		Assert.NotNull(GameObject.Find("MENU-FAIL(Clone)"));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-1A"));
 		Assert.Equal(0, ACCOUNT.GetStars("scene-1A"));
+		PUBLIC.SendMessageDown("WIN");
+		PlayerLoop.Run(1.1f);
+		Assert.Null(GameObject.Find("MENU-WIN(Clone)"));
+		Assert.Equal(0, ACCOUNT.GetStars("scene-1A"));
+	}
+
+	[Fact]
+	public void SceneWithoutALevelRecordOpensNoIntroAndStartsAtOnce()
+	{
+		PlayerLoop.SceneBuilder = name =>
+		{
+			Scene.Camera();
+			Scene.Obj(name, null).AddComponent<Game>();
+		};
+		PlayerLoop.LoadScene("sandbox");
+		PlayerLoop.Run(1);
+		Assert.Null(GameObject.Find("MENU-INTRO(Clone)"));
+		Assert.True(Scene.Logged("FLURRY levelStart: level=none"));
 	}
 
 	[Fact]
