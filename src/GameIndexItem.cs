@@ -55,6 +55,7 @@ public class GameIndexItem : TouchObject
 			SpriteTextureMap2D star = findWithNameDeep("star-" + (i+1)).GetComponent<SpriteTextureMap2D>();
 			// With zero stars all three star sprites are hidden; otherwise the first n show full
 			// and the rest empty.
+			star.gameObject.SetActive(true);
 			if( stars < 1 ) star.gameObject.SetActive(false);
 			else if( i + 1 <= stars ) star.setPictureName( "star-full.png" );
 			else star.setPictureName( "star-empty.png" );

@@ -191,6 +191,9 @@ public class NavigationTests
 		Assert.Equal("star-full.png", Pic("level-1", "star-2"));
 		Assert.Equal("star-empty.png", Pic("level-1", "star-3"));
 		Assert.False(Find("level-2", "star-1").activeSelf);
+		Stars(1, 1, 1);
+		Find("level-2").GetComponent<GameIndexItem>().Redraw();
+		Assert.True(Find("level-2", "star-1").activeSelf);
 		Assert.NotNull(Find("level-2").GetComponent<ObjectScale>());
 		Assert.Equal(0.3f, Alpha(Find("level-3", "pic")));
 		Assert.Equal("", TapLoads(Find("level-3")));
@@ -199,7 +202,6 @@ public class NavigationTests
 		Assert.Equal(level.visual, TapLoads(Find("level-2")));
 		Assert.Same(level, Game.GetCurrLevel());
 
-		Stars(1, 1, 1);
 		Load("index");
 		Assert.Equal("iap", TapLoads(Find("level-3")));
 		Load("index");
