@@ -33,7 +33,7 @@ public class GameItemsCatch_Jumper : ObjBase
 			// A zero width or height turns off bounds checking on that axis.
 			if( ((pos.x >= range.xMin && pos.x <= range.xMax) || range.width == 0) && ((pos.y >= range.yMin && pos.y <= range.yMax) || range.height == 0) ) {
 				isMoving = true;
-				iTween.MoveTo(gameObject, iTween.Hash("position", pos, "time", time, "easetype", "linear", "oncomplete", "goToComplete" ));
+				iTween.MoveTo(gameObject, iTween.Hash("position", pos, "islocal", true, "time", time, "easetype", "linear", "oncomplete", "goToComplete" ));
 				if( anime != null ) {
 					// Scales the clip so one playthrough lasts the same time as the move: a 2 s
 					// clip with time 1 plays at speed 2.

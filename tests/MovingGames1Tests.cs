@@ -106,6 +106,12 @@ public class MovingGames1Tests
 			Ball(true);
 		Assert.Equal(3f, Count("PROGRESS"));
 		AssertResult("MENU-WIN(Clone)", "scene-3", 2, "пропущено: 1");
+
+		Scene.Reset();
+		GameObject jumper = Scene.Obj("jumper", Scene.Obj("shelf", null, 50, -100));
+		jumper.AddComponent<GameItemsCatch_Jumper>().time = 0.2f;
+		Press(true, true);
+		Assert.Equal(new Vector3(100, 0, 0), jumper.transform.localPosition);
 	}
 
 	[Fact]
