@@ -209,7 +209,10 @@ public class GameFallSorting : Game
 		else
 		{
 			failCount++;
+			interFace.SetProgressCircle (failCountMax - failCount);
 			playAudio(onWrongAudio);
+
+			SendMessage(onWringMessage);
 
 			// progress
 			progressBar.SetCross(itemsCount - 1);

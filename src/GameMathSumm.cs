@@ -81,8 +81,6 @@ public class GameMathSumm : Game
 		base.StartGame();
 
 		nextRound();
-		
-		roundStarted=true;
 	}
 
 	/// <summary>

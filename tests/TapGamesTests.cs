@@ -125,7 +125,7 @@ public class TapGamesTests
 	}
 
 	[Fact]
-	public void MathSummLaterRoundsWaitForTheStartRoundMessage()
+	public void MathSummEachRoundWaitsForTheStartRoundMessage()
 	{
 		Open<GameMathSumm>("scene-6", (root, game) =>
 		{
@@ -136,6 +136,9 @@ public class TapGamesTests
 			bell.AddComponent<TouchObject>().onTapMessage = "GO";
 		});
 		ProgressBar bar = GameObject.Find("PROGRESS").GetComponent<ProgressBar>();
+		Answer(false);
+		Assert.Equal(0, bar.count);
+		PlayerLoop.Tap(GameObject.Find("bell"));
 		Answer(true);
 		Answer(true);
 		Answer(false);
@@ -207,6 +210,7 @@ public class TapGamesTests
 		ProgressBar bar = GameObject.Find("PROGRESS").GetComponent<ProgressBar>();
 		Sort("none");
 		Assert.Equal(new[] { 0 }, bar.crosses);
+		Assert.Equal(4, GameObject.Find("INTERFACE").GetComponent<Interface>().progressValue);
 		Assert.Null(GameObject.Find("BOOK"));
 		int column = Sort("buttons")[0];
 		Assert.Equal(300 * column - 300, GameObject.Find("BOOK").transform.position.x);
