@@ -429,14 +429,14 @@ public class GameRunHarvest : Game {
 	/// <returns><c>true</c>, if objects was collided, <c>false</c> otherwise.</returns>
 	/// <param name="items">Items.</param>
 	/// <param name="onCollide">Call back.</param>
-	bool collideObjs(GameObject[] items, System.Action< GameObject > onCollide) {
+	bool collideObjs(GameObject[] items, float radius, System.Action< GameObject > onCollide) {
 		Vector3 wp = walker.transform.position;
 		if (items != null) {
 			for (int i = 0; i < items.Length;i++) {
 				if (items[i] != null) {
 					Vector3 ip = items[i].transform.position;
 					if (Mathf.Abs(ip.y-wp.y) < waysDist/2) {
-						if ((ip - wp).magnitude < itemRadius) {
+						if ((ip - wp).magnitude < radius) {
 							onCollide(items[i]);
 							items[i] = null;
 							return true;
@@ -534,8 +534,8 @@ public class GameRunHarvest : Game {
 		if (started) {
 			if (!finished) {
 				// An item pickup in a frame skips the obstacle and miss checks for that frame.
-				if (!collideObjs(items, onItemCollide)) {
-					collideObjs (obstacles, onObstacleCollide);
+				if (!collideObjs(items, itemRadius, onItemCollide)) {
+					collideObjs (obstacles, obstacleRadius, onObstacleCollide);
 					if (countMissedItems) {
 						missObjs (items, onItemMissed);
 					}

@@ -34,7 +34,6 @@ public class MenuQuestBlocked : Menu
 		public void Init (RecordQuest quest, System.Action onCloseAction, System.Action onBuyAction)
 		{ 
 				this.quest = quest;
-				this.timeRequiredUtc = ACCOUNT.GetQuestOpenTime (quest);
 				this.onBuyAction = onBuyAction;
 				this.onKillAction = onCloseAction;
 				Redraw ();
@@ -76,6 +75,7 @@ public class MenuQuestBlocked : Menu
 						RecordQuest[] qq = LEVELS.GetQuests ();
 						quest = qq [qq.Length - 1];
 				}
+				timeRequiredUtc = ACCOUNT.GetQuestOpenTime (quest);
 				RecordQuest qp = LEVELS.GetQuestPrevious (quest.id);
 
 				SetText ("txt-title-prev", qp.txt_title.getString ());
