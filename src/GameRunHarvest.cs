@@ -428,6 +428,7 @@ public class GameRunHarvest : Game {
 	/// </summary>
 	/// <returns><c>true</c>, if objects was collided, <c>false</c> otherwise.</returns>
 	/// <param name="items">Items.</param>
+	/// <param name="radius">Hit distance.</param>
 	/// <param name="onCollide">Call back.</param>
 	bool collideObjs(GameObject[] items, float radius, System.Action< GameObject > onCollide) {
 		Vector3 wp = walker.transform.position;
