@@ -249,6 +249,14 @@ public class PurchaseTests
 		Assert.False(AdMobAndroid.IsBannerShown);
 		Assert.False(BANNER.HasInterstitial());
 		Assert.False(BANNER.HasRewardedVideo());
+
+		// A banner hidden while its retry timer runs stays hidden.
+		AdMobAndroid.NoFill = true;
+		BANNER.Create();
+		BANNER.Close();
+		AdMobAndroid.NoFill = false;
+		PlayerLoop.Run(8);
+		Assert.False(BANNER.IsVisible());
 	}
 
 	[Fact]

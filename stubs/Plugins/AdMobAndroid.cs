@@ -1,6 +1,6 @@
 // Stand-in for the prime31 AdMob Android plugin: the members src/BannerAdmobAndroid.cs uses,
 // written from that caller. It keeps the banner's state and reports a received ad for every
-// request made while a banner exists; nothing is drawn. No interstitial is ever loaded (the game
+// request made while a banner exists, or a failed one while a test has set NoFill; nothing is drawn. No interstitial is ever loaded (the game
 // passes no interstitial id). Every answer is raised inside the call.
 using System;
 
@@ -20,6 +20,9 @@ public static class AdMobAndroid
 	static bool created;
 	static bool hidden;
 
+	/// <summary>For tests to set: banner requests get no ad.</summary>
+	public static bool NoFill;
+
 	/// <summary>For tests to read: a banner exists and is not hidden.</summary>
 	public static bool IsBannerShown
 	{
@@ -35,7 +38,9 @@ public static class AdMobAndroid
 
 	public static void refreshAd()
 	{
-		if (created)
+		if (created && NoFill)
+			AdMobAndroidManager.RaiseFailedToReceiveAd("no fill");
+		else if (created)
 			AdMobAndroidManager.RaiseReceivedAd();
 	}
 
@@ -67,6 +72,7 @@ public static class AdMobAndroid
 	{
 		created = false;
 		hidden = false;
+		NoFill = false;
 	}
 }
 
@@ -89,5 +95,11 @@ public static class AdMobAndroidManager
 	{
 		if (receivedAdEvent != null)
 			receivedAdEvent();
+	}
+
+	internal static void RaiseFailedToReceiveAd(string error)
+	{
+		if (failedToReceiveAdEvent != null)
+			failedToReceiveAdEvent(error);
 	}
 }
