@@ -1,7 +1,8 @@
 // Stand-in for the prime31 AdMob Android plugin: the members src/BannerAdmobAndroid.cs uses,
 // written from that caller. It keeps the banner's state and reports a received ad for every
-// request made while a banner exists, or a failed one while a test has set NoFill; nothing is drawn. No interstitial is ever loaded (the game
-// passes no interstitial id). Every answer is raised inside the call.
+// request made while a banner exists, or a failed one while a test has set NoFill; nothing is
+// drawn. No interstitial is ever loaded (the game passes no interstitial id). Every answer is
+// raised inside the call.
 using System;
 
 public enum AdMobAndroidAd
