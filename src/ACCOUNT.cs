@@ -97,7 +97,6 @@ public class ACCOUNT : XMLStoreClass
     {
 		record = new RecordAccount();
 		record.money = new Money();
-		record.money = new Money();
         record.version = RecordAccount.Version.LITE;
         record.musicOn = true;
         record.soundOn = true;
@@ -123,9 +122,9 @@ public class ACCOUNT : XMLStoreClass
         return null;
 	}
 
-    public int getStars(string arena_id)
+    public int getStars(string scene_id)
     {
-        RecordResult result = getRecordResult(arena_id);
+        RecordResult result = getRecordResult(scene_id);
         if (result != null)
         {
             return result.stars;
@@ -151,13 +150,13 @@ public class ACCOUNT : XMLStoreClass
         return stars;
     }
     /// <summary>
-    /// One level per 9 stars, starting at 1. st / 9 is integer division, so 0–8 stars give level 1
-    /// and 18 stars give level 3.
+    /// One level per 9 stars, starting at 1. stars / 9 is integer division, so 0–8 stars give
+    /// level 1 and 18 stars give level 3.
     /// </summary>
     public int getLevel()
     {
-        int st = getStars();
-        return Mathf.Max(1, 1 + Mathf.FloorToInt(st / 9));
+        int stars = getStars();
+        return Mathf.Max(1, 1 + Mathf.FloorToInt(stars / 9));
     }
 
     /// <summary>
@@ -220,8 +219,8 @@ public class ACCOUNT : XMLStoreClass
         uint result = 0;
         for (int i = 0; i < record.results.Length; i++)
         {
-            RecordResult var = record.results[i];
-            if (var != null && var.stars > 0)
+            RecordResult sceneResult = record.results[i];
+            if (sceneResult != null && sceneResult.stars > 0)
             {
                 result++;
             }
@@ -448,23 +447,21 @@ public class ACCOUNT : XMLStoreClass
             return 0;
     }
 
-    public static int GetStars(string arend_id)
+    public static int GetStars(string scene_id)
     {
         if (account == null)
             account = new ACCOUNT();
-        return account.getStars(arend_id);
+        return account.getStars(scene_id);
     }
     public static int GetStars()
     {
         if (account == null)
             account = new ACCOUNT();
-        int stars = account.getStars();
-        return stars;
+        return account.getStars();
     }
     public static int GetQuestStars(string quest_id)
     {
-        RecordQuest quest = LEVELS.GetQuest(quest_id);
-        return GetQuestStars(quest);
+        return GetQuestStars(LEVELS.GetQuest(quest_id));
     }
 
     /// <summary>
@@ -511,10 +508,10 @@ public class ACCOUNT : XMLStoreClass
             RecordLevel level = LEVELS.GetLevel(quest.level_idx_to);
             if (level != null)
             {
-                RecordResult rr = GetResults(level.id);
-                if (rr != null)
+                RecordResult levelResult = GetResults(level.id);
+                if (levelResult != null)
                 {
-                    result = rr.first_win_time;
+                    result = levelResult.first_win_time;
                 }
             }
         }
