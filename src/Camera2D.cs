@@ -45,8 +45,6 @@ internal class Camera2D : MonoBehaviour
 	public float getViewSize()
 	{
 		// With 1024 by 768 this is 384, whatever the real screen size.
-		float viewSize = Mathf.Min(getTargetScreenHeight(), getTargetScreenWidth()) / 2;
-		
-		return viewSize;
+		return Mathf.Min(getTargetScreenHeight(), getTargetScreenWidth()) / 2;
 	}
 }

@@ -22,8 +22,8 @@ public class GameFallSorting : Game
 	public string onNextRoundMessage;
 	private int   currItemIndex = -1;
 	private int   prevItemIndex = -1;
-	private int   currN = -1;
-	private float currTime = -1;
+	private int   currColumn = -1;
+	private float fallDuration = -1;
 	private ProgressBar  progressBar;
 	private Vector2 topPos = Vector2.zero;
 	private GameObject[]    items;
@@ -89,7 +89,7 @@ public class GameFallSorting : Game
 
 	}
 
-	private float getCurrTime()
+	private float getFallDuration()
 	{
 		return timeMax - (timeMax - timeMin) * itemsCount / countMax;
 	}
@@ -108,7 +108,7 @@ public class GameFallSorting : Game
 		nextRound ();
 	}
 
-	private int getRandomN(int indexExclude)
+	private int getRandomColumn(int indexExclude)
 	{
 		int n = UnityEngine.Random.Range (0, items.Length - 1);
 		
@@ -147,10 +147,10 @@ public class GameFallSorting : Game
 		if (currItemIndex == prevItemIndex)
 			currItemIndex = rndItemIndex.GetRandom ();
 			
-		currN = getRandomN (currItemIndex);
+		currColumn = getRandomColumn (currItemIndex);
 
-		currTime = getCurrTime ();
-		var pos = itemsBasePoses [currN];
+		fallDuration = getFallDuration ();
+		var pos = itemsBasePoses [currColumn];
 		pos.y = topPos.y;
 		items [currItemIndex].SetActive (true);
 		items [currItemIndex].transform.position = pos;
@@ -189,7 +189,7 @@ public class GameFallSorting : Game
 		itemsCount++;
 
 		// 2
-		if (currN == currItemIndex)
+		if (currColumn == currItemIndex)
 		{
 			playAudio(onCorrectAudio);
 
@@ -200,7 +200,7 @@ public class GameFallSorting : Game
 
 			// reader book
 			var bookPos = book.transform.position; 
-			bookPos.x = itemsBasePoses[currN].x;
+			bookPos.x = itemsBasePoses[currColumn].x;
 			book.transform.position = bookPos;
 			book.SetActive(true);
 
@@ -241,13 +241,12 @@ public class GameFallSorting : Game
 			{
 				var dt = Time.time - startItemTime;
 				
-				var nPos = itemsBasePoses[currN];
 				var fPos = itemsBasePoses[currItemIndex];
-				fPos.x = itemsBasePoses[currN].x;
-				fPos.y += (topPos.y - fPos.y) * (1 - dt / currTime);
+				fPos.x = itemsBasePoses[currColumn].x;
+				fPos.y += (topPos.y - fPos.y) * (1 - dt / fallDuration);
 				items[currItemIndex].transform.position = fPos;
 	
-				if (dt >= currTime || fPos.y <= itemsBasePoses[currItemIndex].y)
+				if (dt >= fallDuration || fPos.y <= itemsBasePoses[currItemIndex].y)
 				{
 					onBottom();
 				}
@@ -257,11 +256,11 @@ public class GameFallSorting : Game
 
 	private void onLeft()
 	{
-		currN = Mathf.Max (0, currN - 1);
+		currColumn = Mathf.Max (0, currColumn - 1);
 	}
 	private void onRight()
 	{
-		currN = Mathf.Min (currN + 1, items.Length - 1);
+		currColumn = Mathf.Min (currColumn + 1, items.Length - 1);
 	}
 
 	protected override void onKeyboardLeft ()

@@ -84,11 +84,11 @@ public class GameHairsSelect : Game
 	
 	private void initItems()
 	{
-		var items = PUBLIC.SortByIndex (ObjBase.GetChilds (gameObject, itemsContainerName));
-		this.items = new TouchObject[items.Length];
+		var itemHolders = PUBLIC.SortByIndex (ObjBase.GetChilds (gameObject, itemsContainerName));
+		this.items = new TouchObject[itemHolders.Length];
 		for (int i = 0; i < this.items.Length; ++i)
 		{
-			var item = items[i].transform.GetChild(0).gameObject;
+			var item = itemHolders[i].transform.GetChild(0).gameObject;
 			this.items[i] = item.GetComponent<TouchObject>();
 			if (this.items[i] == null)
 				this.items[i] = item.AddComponent<TouchObject>();

@@ -94,10 +94,9 @@ public class GameItemsCatch : Game
 		float dt = 0.25f * dtTotal;
 		float _tTo = tTo - dt;
 		float _tFrom = tFrom - tTo + dt;
-		float _t = _tFrom*rate + _tTo;
-		float _tWide = _t + dt;
-		float t = Random.Range(_t, _tWide);
-		return t;
+		float windowStart = _tFrom*rate + _tTo;
+		float windowEnd = windowStart + dt;
+		return Random.Range(windowStart, windowEnd);
 	}
 
 	float getFlyTime()
@@ -118,17 +117,17 @@ public class GameItemsCatch : Game
 		return t;
 	}
 
-	void onCollide(GameObject collider)
+	void onCollide(GameObject item)
 	{
-		Debug.Log( collider.name );
+		Debug.Log( item.name );
 		// Collisions after the game ends are ignored so count stays fixed.
-		if( !finished ) itemsCatched.Add(collider);
+		if( !finished ) itemsCatched.Add(item);
 	}
 
 	void launchItem()
 	{
 		GameObject proto = itemProtos[rndItem.GetRandom()];
-		GameObject item = Instantiate(proto) as GameObject;
+		GameObject item = Instantiate(proto);
 		item.SetActive(true);
 		item.transform.position = proto.transform.position;
 		item.transform.parent = transform;

@@ -68,18 +68,18 @@ public class MenuQuestComplete : Menu
 
 		private void Redraw ()
 		{
-				ObjectText txtt = ObjBase.findWithNameDeep (gameObject, "txt-quest").GetComponent<ObjectText> ();
-				txtt.setText (quest.txt_title);
-				txtt.redraw ();
+				ObjectText titleText = ObjBase.findWithNameDeep (gameObject, "txt-quest").GetComponent<ObjectText> ();
+				titleText.setText (quest.txt_title);
+				titleText.redraw ();
 
 				int stars = ACCOUNT.GetQuestStars (quest.id);
 				for (int i = 1; i <= 3; i++) {
 						GameObject go = findWithNameDeep ("star-" + i.ToString ());
-						SpriteTextureMap2D st = go.GetComponent<SpriteTextureMap2D> ();
+						SpriteTextureMap2D starSprite = go.GetComponent<SpriteTextureMap2D> ();
 						if (i > stars) {
-								st.setPictureName ("star-empty.png");
+								starSprite.setPictureName ("star-empty.png");
 						} else {
-								st.setPictureName ("star-full.png");
+								starSprite.setPictureName ("star-full.png");
 						}
 				}
 		}
