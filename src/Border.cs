@@ -27,18 +27,18 @@ public class Border : ObjBase
 	{
 		Vector3 scale = obj.transform.localScale;
 
-		float a = (float)Screen.height/(float)Screen.width;
+		float aspect = (float)Screen.height/(float)Screen.width;
 		
 		// Screen aspect over 4:3; a 16:9 portrait screen (1.778) gives about 1.333.
-		float scaleY = a / 1.3333334f;
+		float scaleY = aspect / 1.3333334f;
 
 		obj.transform.localScale = new Vector3(scale.x, scale.y * scaleY, scale.z);
 	}
 
 	void shift(GameObject obj)
 	{
-		float a = (float)Screen.height/(float)Screen.width;
-		float scaleY = a / 1.3333334f;
+		float aspect = (float)Screen.height/(float)Screen.width;
+		float scaleY = aspect / 1.3333334f;
 
 		float realY = TouchObject.screenToWorldY(Screen.height/2f);
 		float scaledY = realY / scaleY;

@@ -117,12 +117,12 @@ public class GameAssemble : Game {
 	}
 
 	private void remixItems(int n1, int n2){
-		Vector3 vec = items [n1].transform.position;
-		Transform trans = items [n1].transform.parent;
+		Vector3 tempPos = items [n1].transform.position;
+		Transform tempParent = items [n1].transform.parent;
 		items [n1].transform.position = items [n2].transform.position;
 		items [n1].transform.parent = items [n2].transform.parent;
-		items [n2].transform.position = vec;
-		items [n2].transform.parent = trans;
+		items [n2].transform.position = tempPos;
+		items [n2].transform.parent = tempParent;
 	}
 
 	/// <summary>
@@ -172,14 +172,14 @@ public class GameAssemble : Game {
             currDragObject = dragObj.AddComponent<ObjectDrag>();
             currDragObject.onReleaseAction = onReleaseItem;
             currDragObject.onBackAction = onGoBackComplete;
-			ObjectScalePosition ob = currDragObject.gameObject.GetComponent<ObjectScalePosition>();
-			if (ob == null)
-				ob = currDragObject.gameObject.AddComponent<ObjectScalePosition>();
-			ob.startFromCurrentPos = false;
-			ob.scaleTo = Vector3.one;
+			ObjectScalePosition scalePosition = currDragObject.gameObject.GetComponent<ObjectScalePosition>();
+			if (scalePosition == null)
+				scalePosition = currDragObject.gameObject.AddComponent<ObjectScalePosition>();
+			scalePosition.startFromCurrentPos = false;
+			scalePosition.scaleTo = Vector3.one;
 			// The drag copy is set up to move to its target at full scale.
-			ob.posTo = targets[index].transform.position;
-			ob.ResetFrom();
+			scalePosition.posTo = targets[index].transform.position;
+			scalePosition.ResetFrom();
             setItems(false, 0);
             items[index].gameObject.SetActive(false);
         }
@@ -189,9 +189,9 @@ public class GameAssemble : Game {
 		Debug.Log ("release: currDragIndex=" + currDragIndex);
 		if (currDragIndex >= 0) {
 			// Only the x and y distance is checked against precision.
-			Vector2 vec = (Vector2)(currDragObject.transform.position - targets[currDragIndex].transform.position);
-			Debug.Log (vec);
-			if (vec.magnitude <= precision) {
+			Vector2 offset = (Vector2)(currDragObject.transform.position - targets[currDragIndex].transform.position);
+			Debug.Log (offset);
+			if (offset.magnitude <= precision) {
                 onReleaseCorrect (currDragIndex);
 			} else {
                 onReleaseWrong ();

@@ -87,8 +87,7 @@ public class GamePuzzleFind_Item : TouchObject
 		{
 			// Scaling X to zero hides the item edge-on, so the face swap in onOpenPrepare happens
 			// while nothing is visible.
-			Vector3 scaleTo=new Vector3(0,1,1);
-			ScaleTo(scaleTo,"onOpenPrepare");
+			ScaleTo(new Vector3(0,1,1),"onOpenPrepare");
 			// The flag is set before the tween finishes, so a second tap during the animation
 			// starts no second flip.
 			isOpen=true;

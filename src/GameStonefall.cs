@@ -55,10 +55,10 @@ public class GameStonefall : Game {
 		rndPoints = new Randomizer(sourcePoints.Length);
 		rndItems = new Randomizer(items.Length);
 
-		GameObject[] exs = PUBLIC.SortByIndex(GetChilds(gameObject, explosionsContainer));
-		explosions = new ObjectExplosion[exs.Length];
+		GameObject[] explosionObjs = PUBLIC.SortByIndex(GetChilds(gameObject, explosionsContainer));
+		explosions = new ObjectExplosion[explosionObjs.Length];
 		for (int i = 0; i < explosions.Length; i++) {
-			explosions[i] = exs[i].GetComponent<ObjectExplosion>();
+			explosions[i] = explosionObjs[i].GetComponent<ObjectExplosion>();
 		}
 
 		// explosionSize is the smallest gap between neighbouring places. A hit counts within half
@@ -96,51 +96,49 @@ public class GameStonefall : Game {
 	/// </summary>
 	float getFlyTime () {
 		float koeff = Mathf.Min(1f * countRound / countMax, 1);
-		float ret = itemFlyTimeMax - (itemFlyTimeMax - itemFlyTimeMin) * koeff;
-		return ret;
+		return itemFlyTimeMax - (itemFlyTimeMax - itemFlyTimeMin) * koeff;
 	}
 
 	void NextRound () {
 
-		int item_id = rndItems.GetRandom();
+		int item_index = rndItems.GetRandom();
 
-		StartFly(item_id, getFlyTime());
+		StartFly(item_index, getFlyTime());
 	}
 
-	void StartFly (int item_id, float dt) {
-		GameObject item = items[item_id];
+	void StartFly (int item_index, float dt) {
+		GameObject item = items[item_index];
 		item.SetActive(true);
 
-		int point_id = rndPoints.GetRandom();
-		Vector3 pos_from = sourcePoints[point_id];
+		int point_index = rndPoints.GetRandom();
+		Vector3 pos_from = sourcePoints[point_index];
 		// Each source point falls onto the place with the same index. Extra source points all land
 		// on the last place.
-		Vector3 pos_to = placePoints[Mathf.Min(placePoints.Length-1, point_id)];
+		Vector3 pos_to = placePoints[Mathf.Min(placePoints.Length-1, point_index)];
 		Vector3 scale_to, scale_from;
 		
-		float z = item.transform.position.z;
-		pos_from.z = pos_to.z = z;
+		pos_from.z = pos_to.z = item.transform.position.z;
 		scale_to = item.transform.localScale; scale_from = scale_to * scaleFrom;
 		item.transform.localScale = scale_from;
 		iTween.ScaleTo(item, iTween.Hash("scale", scale_to, "time", dt, "easetype", "linear"));
 
 		item.transform.position = pos_from;
 		iTween.MoveTo(item, iTween.Hash("position", pos_to, "time", dt, "easetype", "easeInExpo", 
-		                            "oncompletetarget", gameObject, "oncomplete", "StopFly", "oncompleteparams", item_id));
+		                            "oncompletetarget", gameObject, "oncomplete", "StopFly", "oncompleteparams", item_index));
 	}
 
-	void StopFly (int item_id) {
+	void StopFly (int item_index) {
 		// Explosions are paired with items by index, so the EXPLOSIONS container needs at least as
 		// many children as ITEMS.
-		ObjectExplosion explosion = explosions[item_id];
-		explosion.transform.position = items[item_id].transform.position;
+		ObjectExplosion explosion = explosions[item_index];
+		explosion.transform.position = items[item_index].transform.position;
 		explosion.Explode();
 
 		// The item is parked at the first source point and hidden until it is reused.
 		Vector3 pos_from = sourcePoints[0];
-		pos_from.z = items[item_id].transform.position.z;
-		items[item_id].transform.position = pos_from;
-		items[item_id].SetActive(false);
+		pos_from.z = items[item_index].transform.position.z;
+		items[item_index].transform.position = pos_from;
+		items[item_index].SetActive(false);
 
 		Vector2 distVector = explosion.transform.position - walker.transform.position;
 		if (distVector.magnitude < explosionSize/2) onDamage();

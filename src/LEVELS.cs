@@ -370,9 +370,9 @@ public class LEVELS{
 	}
 	
 	public static RecordLevel GetLevel(string level_id){
-		foreach(RecordLevel l in levels){
-			if(l != null && l.id == level_id){
-				return(l);
+		foreach(RecordLevel level in levels){
+			if(level != null && level.id == level_id){
+				return(level);
 			}
 		}
 		return(null);

@@ -42,24 +42,24 @@ public class MenuReplay : Menu
 				} else {
 						buttonReplay.SetActive (true);
 
-						Vector3 ppp = buttonReplay.transform.position;
-						ppp.x = -ppp.x;
-						buttonNext.transform.position = ppp;
+						Vector3 mirroredPos = buttonReplay.transform.position;
+						mirroredPos.x = -mirroredPos.x;
+						buttonNext.transform.position = mirroredPos;
 				}
 		}
 
 		private void setStars (int stars)
 		{
 				for (int i = 0; i < 3; i++) {
-						GameObject starGo0 = findWithNameDeep ("star-" + (i + 1).ToString ());
-						if (starGo0 != null) {
-								SpriteTextureMap2D starGo = starGo0.GetComponent<SpriteTextureMap2D> ();
-								if (starGo != null) {
-										string pn = "star-full.png";
+						GameObject starObj = findWithNameDeep ("star-" + (i + 1).ToString ());
+						if (starObj != null) {
+								SpriteTextureMap2D starSprite = starObj.GetComponent<SpriteTextureMap2D> ();
+								if (starSprite != null) {
+										string pictureName = "star-full.png";
 										if ((i + 1) > stars) {
-												pn = "star-empty.png"; 
+												pictureName = "star-empty.png"; 
 										}
-										starGo.setPictureName (pn);
+										starSprite.setPictureName (pictureName);
 								}
 						}
 				}

@@ -43,15 +43,15 @@ public class MenuStartEndGame : Menu
 		private void setStars (int stars)
 		{
 				for (int i = 0; i < 3; i++) {
-						GameObject starGo0 = findWithNameDeep ("star-" + (i + 1).ToString ());
-						if (starGo0 != null) {
-								SpriteTextureMap2D starGo = starGo0.GetComponent<SpriteTextureMap2D> ();
-								if (starGo != null) {
-										string pn = "star-full.png";
+						GameObject starObj = findWithNameDeep ("star-" + (i + 1).ToString ());
+						if (starObj != null) {
+								SpriteTextureMap2D starSprite = starObj.GetComponent<SpriteTextureMap2D> ();
+								if (starSprite != null) {
+										string pictureName = "star-full.png";
 										if ((i + 1) > stars) {
-												pn = "star-empty.png"; 
+												pictureName = "star-empty.png"; 
 										}
-										starGo.setPictureName (pn);
+										starSprite.setPictureName (pictureName);
 								}
 						}
 				}
