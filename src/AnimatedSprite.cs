@@ -56,7 +56,7 @@ public class AnimatedSprite : TouchObject {
 	protected override void Update_This () {
 		if(dir != 0 && !switchOnTap)
 		{
-			float currTime = Time.time-lastCaderTime;
+			float elapsed = Time.time-lastCaderTime;
             float delay = caderDelay;
             if (currCader == topCader)
                 delay = lastCaderDelay;
@@ -65,7 +65,7 @@ public class AnimatedSprite : TouchObject {
 			{
 				delay = loopDelay;
 			}
-			if(currTime >= delay || switchOnTap)
+			if(elapsed >= delay || switchOnTap)
 			{
 				switchCader();
 			}

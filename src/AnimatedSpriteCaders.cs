@@ -42,7 +42,7 @@ public class AnimatedSpriteCaders : TouchObject {
 	protected override void Update_This () {
 		if(dir != 0 && !switchOnTap)
 		{
-			float currTime = Time.time-lastCaderTime;
+			float elapsed = Time.time-lastCaderTime;
             float delay = caderDelay;
             if (currIndex == topIndex)
                 delay = lastCaderDelay;
@@ -50,7 +50,7 @@ public class AnimatedSpriteCaders : TouchObject {
 			{
 				delay = loopDelay;
 			}
-			if(currTime >= delay || switchOnTap)
+			if(elapsed >= delay || switchOnTap)
 			{
 				switchCader();
 			}

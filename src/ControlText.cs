@@ -14,13 +14,13 @@ public class ControlText : TouchObject
 	
 	protected override void Update_This ()
 	{
-		string stringV = getStringValue();
+		string newValue = getStringValue();
 		
 		// Redraw happens only on a change, so this check runs every frame while text objects are
 		// rebuilt rarely.
-		if(stringValue != stringV)
+		if(stringValue != newValue)
 		{
-			stringValue = stringV;
+			stringValue = newValue;
 			Redraw();
 		}
 	}

@@ -84,12 +84,12 @@ public class GameMain : Game
 			buttonBuy.AddComponent<TouchObject>().onTapActionExtern=onBuy;
 		}
 		
-		GameObject oie=findWithNameDeep(voiceCatcherName);
-		voiceCatcher=oie.GetComponent<VoiceCatch>();
+		GameObject voiceCatcherGO=findWithNameDeep(voiceCatcherName);
+		voiceCatcher=voiceCatcherGO.GetComponent<VoiceCatch>();
 		voiceCatcher.OnStartRecording=onVoiceRecord;
 		voiceCatcher.OnStartSpeachAction=onVoiceStartSpeach;
 		voiceCatcher.OnEndSpeachAction=onVoiceEndSpeach;
-		voiceCatcherObj=oie.GetComponent<ObjBase>();
+		voiceCatcherObj=voiceCatcherGO.GetComponent<ObjBase>();
 
 		voiceCatcherObj.playAnimation(clipPersIdle);
 
@@ -567,9 +567,7 @@ public class GameMain : Game
 			// the chat animation.
 			clipPersAction=new AnimationClip[1]{clipPersOnPleasure};
 
-			AudioClip audio=audioPersOnPleasure[rndAudioPersPleasure.GetRandom()];
-			
-			StartSpeach(audio,onKroshActionComplete,0);
+			StartSpeach(audioPersOnPleasure[rndAudioPersPleasure.GetRandom()],onKroshActionComplete,0);
 
 			nextSpeachTime=-1;
 		}		

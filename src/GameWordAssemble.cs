@@ -47,46 +47,46 @@ public class GameWordAssemble : Game
 
     private float getFontDist()
     {
-        var f = patchProto.GetComponent<SpriteTextureMap2D>();
-        if (f != null) return f.getSize().x;
-        var f2 = patchProto.GetComponent<Sprite2D>();
-        if (f2 != null) return f2.getSize().x;
+        var spriteMap = patchProto.GetComponent<SpriteTextureMap2D>();
+        if (spriteMap != null) return spriteMap.getSize().x;
+        var sprite = patchProto.GetComponent<Sprite2D>();
+        if (sprite != null) return sprite.getSize().x;
         return 0;
     }
 
-    private int getRandomIndex(string word, int[] hasIndexes, int count)
+    private int getRandomIndex(string word, int[] chosenIndexes, int attempts)
     {
-        count++;
+        attempts++;
         var rnd = UnityEngine.Random.Range(0, word.Length);
         if (word[rnd] == ' ')
         {
-            return getRandomIndex(word, hasIndexes, count);
+            return getRandomIndex(word, chosenIndexes, attempts);
         }
-        var isHas = false;
+        var clashes = false;
 
-        for (int i = 0; i < hasIndexes.Length; ++i)
+        for (int i = 0; i < chosenIndexes.Length; ++i)
         {
-            if (hasIndexes[i] >= 0)
+            if (chosenIndexes[i] >= 0)
             {
-                if (count < word.Length * 50)
+                if (attempts < word.Length * 50)
                 {
                     // check neighbours
-                    if (Mathf.Abs(rnd - hasIndexes[i]) <= 1 || word[hasIndexes[i]] == word[rnd])
+                    if (Mathf.Abs(rnd - chosenIndexes[i]) <= 1 || word[chosenIndexes[i]] == word[rnd])
                     {
-                        isHas = true;
+                        clashes = true;
                     }
                 }
                 else
                 {
                     // only strong check
-                    if (rnd == hasIndexes[i]) isHas = true;
+                    if (rnd == chosenIndexes[i]) clashes = true;
                 }
             }
         }
 
-        if (isHas)
+        if (clashes)
         {
-            return getRandomIndex(word, hasIndexes, count);
+            return getRandomIndex(word, chosenIndexes, attempts);
         }
         else
         {
@@ -102,28 +102,28 @@ public class GameWordAssemble : Game
             return null;
         }
 
-        int[] a = new int[items.Length];
+        int[] indexes = new int[items.Length];
 
-        for (int i = 0; i < a.Length; ++i)
+        for (int i = 0; i < indexes.Length; ++i)
         {
-            a[i] = -1;
+            indexes[i] = -1;
         }
 
-        for (int i = 0; i < a.Length; ++i)
+        for (int i = 0; i < indexes.Length; ++i)
         {
-            var rnd = getRandomIndex(word, a, 0);
-            a[i] = rnd;
+            var rnd = getRandomIndex(word, indexes, 0);
+            indexes[i] = rnd;
             Debug.Log(rnd);
         }
-        for (int i = 1; i < a.Length; ++i)
+        for (int i = 1; i < indexes.Length; ++i)
         {
-            if (a[i] < a[i - 1])
+            if (indexes[i] < indexes[i - 1])
             {
-                var tmp = a[i]; a[i] = a[i - 1]; a[i - 1] = tmp;
+                var tmp = indexes[i]; indexes[i] = indexes[i - 1]; indexes[i - 1] = tmp;
             }
         }
 
-        return a;
+        return indexes;
     }
 
     private void clearObjectWord()
@@ -156,33 +156,32 @@ public class GameWordAssemble : Game
 
         requiredText = null;
 
-        string s = words[countRound];
-        int[] a = getIndexes(s);
+        string word = words[countRound];
+        int[] patchIndexes = getIndexes(word);
 
         GameObject[] objItems = new GameObject[items.Length];
 
-        for (int i = 0, j = 0; i < s.Length; ++i)
+        for (int i = 0, j = 0; i < word.Length; ++i)
         {
-            if (s[i] != ' ')
+            if (word[i] != ' ')
             {
-                var fChar = getFontChar(s[i]);
+                var fChar = getFontChar(word[i]);
                 fChar.transform.parent = objectWord.transform;
-                fChar.transform.localPosition = Vector3.right * ((i - (s.Length - 1) / 2f) * fontDist) + Vector3.back;
-                for (int k = 0; k < a.Length; ++k)
+                fChar.transform.localPosition = Vector3.right * ((i - (word.Length - 1) / 2f) * fontDist) + Vector3.back;
+                for (int k = 0; k < patchIndexes.Length; ++k)
                 {
-                    if (a[k] == i)
+                    if (patchIndexes[k] == i)
                     {
-                        var holder = (GameObject)Instantiate(patchProto);
+                        var holder = Instantiate(patchProto);
                         holder.transform.parent = objectWord.transform;
                         holder.transform.localPosition = fChar.transform.localPosition;
 
                         fChar.transform.parent = holder.transform;
                         fChar.transform.localPosition = Vector3.back * 0.5f;
 
-                        var oc = holder.AddComponent<ObjectInfo>();
-                        oc.txt_rus = s[i].ToString();
+                        holder.AddComponent<ObjectInfo>().txt_rus = word[i].ToString();
 
-                        requiredText += s[i].ToString();
+                        requiredText += word[i].ToString();
                         objItems[j] = holder;
                         j++;
                     }
@@ -214,32 +213,32 @@ public class GameWordAssemble : Game
         Debug.Log("items mix -> " + getCurrText() + " vs " + requiredText); 
     }
 
-    private GameObject[] mixItems(GameObject[] items)
+    private GameObject[] mixItems(GameObject[] objItems)
     {
-        var currText = getCurrText(items);
+        var currText = getCurrText(objItems);
         var mixedStr = WordMixer.Mix(currText);
 
         Debug.Log("mixedStr = " + mixedStr);
-        var mixed = new GameObject[items.Length];
-        var basePositions = new Vector3[items.Length];
+        var mixed = new GameObject[objItems.Length];
+        var basePositions = new Vector3[objItems.Length];
 
-        for (int i = 0; i < items.Length; ++i)
+        for (int i = 0; i < objItems.Length; ++i)
         {
-            basePositions[i] = items[i].transform.position;
+            basePositions[i] = objItems[i].transform.position;
         }
 
         for (int i = 0; i < mixedStr.Length; ++i)
         {
-            for (int j = 0; j < items.Length && mixed[i] == null; ++j)
+            for (int j = 0; j < objItems.Length && mixed[i] == null; ++j)
             {
-                if (items[j] != null)
+                if (objItems[j] != null)
                 {
-                    var info = items[j].GetComponent<ObjectInfo>();
+                    var info = objItems[j].GetComponent<ObjectInfo>();
                     if (info.txt_rus.ToUpper() == mixedStr[i].ToString().ToUpper())
                     {
-                        mixed[i] = items[j];
+                        mixed[i] = objItems[j];
                         mixed[i].transform.position = basePositions[i];
-                        items[j] = null;
+                        objItems[j] = null;
                     }
                 }
             }
@@ -250,8 +249,7 @@ public class GameWordAssemble : Game
 
     private GameObject getFontChar(char c)
     {
-        string s = c.ToString();
-        return FONT.getText(fontSize, fontMaterial.name, fontMaterial.mainTexture.name, FONT.Align.CENTER, FONT.VAlign.MIDDLE, 90, s);
+        return FONT.getText(fontSize, fontMaterial.name, fontMaterial.mainTexture.name, FONT.Align.CENTER, FONT.VAlign.MIDDLE, 90, c.ToString());
     }
 
     private void onItemTouch(int id)
@@ -315,12 +313,12 @@ public class GameWordAssemble : Game
         return -1;
     }
 
-    private string getCurrText(GameObject[] items)
+    private string getCurrText(GameObject[] objItems)
     {
         string currText = null;
-        for (int i = 0; i < items.Length; ++i)
+        for (int i = 0; i < objItems.Length; ++i)
         {
-            currText += items[i].GetComponent<ObjectInfo>().txt_rus;
+            currText += objItems[i].GetComponent<ObjectInfo>().txt_rus;
         }
         return currText;
     }
@@ -330,7 +328,7 @@ public class GameWordAssemble : Game
         string currText = null;
         for (int i = 0; i < items.Length; ++i)
         {
-            currText += ((GameObject)items[i].gameObject).GetComponent<ObjectInfo>().txt_rus;
+            currText += items[i].gameObject.GetComponent<ObjectInfo>().txt_rus;
         }
         return currText;
     }
