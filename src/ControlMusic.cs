@@ -37,7 +37,7 @@ public class ControlMusic : ObjectButton
 		}
 		else
 		{
-			SoundManager.MANAGER.Mute();;
+			SoundManager.MANAGER.Mute();
 		}
 		
 		// Saves what the SoundManager reports, not the button state.

@@ -121,8 +121,7 @@ public class Game : ObjBase {
 
 	private RecordLevel defineRecordLevel(){
 		string visual = Application.loadedLevelName;
-		RecordLevel level = LEVELS.GetLevelByVisual (visual);
-		return level;
+		return LEVELS.GetLevelByVisual (visual);
 	}
 
 	public void Start(){
@@ -230,22 +229,22 @@ public class Game : ObjBase {
 	}
 
 	/// <summary>
-	/// Formats seconds; for example 75.4 with dig gives "1:15", 65 gives "1:05", and 9 without dig
-	/// gives "9 " followed by the localized "sec" word. Seconds are zero-padded only when minutes
-	/// are shown.
+	/// Formats seconds; for example 75.4 with digital gives "1:15", 65 gives "1:05", and 9 without
+	/// digital gives "9 " followed by the localized "sec" word. Seconds are zero-padded only when
+	/// minutes are shown.
 	/// </summary>
-	protected string getTimeMinSec(float time, bool dig){
+	protected string getTimeMinSec(float time, bool digital){
 		int m = Mathf.FloorToInt (time / 60f);
 		int s = Mathf.FloorToInt (time - m * 60f);
 		string strSec = s.ToString ();
-        if (!dig)
+        if (!digital)
         {
             strSec = strSec + " " + RecordLocalization.getStringLoc("sec").getString();
         }
         if (m > 0) {
 			if (s < 10)
 				strSec = "0" + strSec; 
-			if (dig)
+			if (digital)
 				strSec = m.ToString () + ":" + strSec;
 			else
 				strSec = m.ToString () + RecordLocalization.getStringLoc("min").getString() + " " + strSec;

@@ -109,8 +109,8 @@ public class GameMain_Item : TouchObject
 			protoName="CELL-GOLD";
 		} 
 
-		var proto= Instantiate(Resources.Load(protoName),transform.position,transform.rotation) as GameObject;	
-		proto.transform.parent=this.transform;
+		var cellFrame= Instantiate(Resources.Load(protoName),transform.position,transform.rotation) as GameObject;	
+		cellFrame.transform.parent=this.transform;
 
 		MenuClass.SetPicture(gameObject,"stars","stars-"+stars+".png");
 

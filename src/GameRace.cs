@@ -86,7 +86,7 @@ public class GameRace : Game
 	private void generateObstacle()
 	{
 		GameObject obstProt=obstaclesProtos[UnityEngine.Random.Range(0,obstaclesProtos.Length)];
-		GameObject obstacle=(GameObject)Instantiate(obstProt);
+		GameObject obstacle=Instantiate(obstProt);
 		obstacle.transform.parent=transform;
 		// Obstacles spawn spread 100 units to either side of obstacleStartPos.
 		obstacle.transform.position=obstacleStartPos+Vector3.left*UnityEngine.Random.Range(-100.0f,100.0f);

@@ -11,7 +11,7 @@ public class Node
 		/// Shared recursion counter reset by every public search; each search gives up after 1000
 		/// calls and returns null.
 		/// </summary>
-		static float zzz = 0;
+		static float recursionCount = 0;
 
 		public Vector3 point;
 		public Node[] nodes;
@@ -98,7 +98,7 @@ public class Node
 	
 		public Node findNode (Vector3 point)
 		{
-				zzz = 0;
+				recursionCount = 0;
 				return findNode (this, point);
 		}
 
@@ -108,8 +108,8 @@ public class Node
 		/// </summary>
 		private static Node findNode (Node enterNode, Vector3 point, Node passedNodes)
 		{
-				zzz++;
-				if (zzz > 1000) {
+				recursionCount++;
+				if (recursionCount > 1000) {
 						Debug.LogError ("Node: overcycling!");
 						return null;
 				}
@@ -141,7 +141,7 @@ public class Node
 
 		public static Node findNode (Node enterNode, Vector3 point)
 		{
-				zzz = 0;
+				recursionCount = 0;
 				return findNode (enterNode,point, null);
 		}
 
@@ -175,18 +175,18 @@ public class Node
 						points [i * 2 + 1] = node.nodes [i].point;
 				}
 	
-				ArrayList cntNodeList = new ArrayList ();
+				ArrayList childLines = new ArrayList ();
 				for (int i = 0; i < node.nodes.Length; i++) {
-						cntNodeList.Add (collectLines (node.nodes [i], passedNodes));
+						childLines.Add (collectLines (node.nodes [i], passedNodes));
 				}
-				if (cntNodeList.Count > 0) {
-						for (int i = 0; i < cntNodeList.Count; i++) {
-								Vector3[] nodes = (Vector3[])cntNodeList [i];
-								if (nodes != null) {
+				if (childLines.Count > 0) {
+						for (int i = 0; i < childLines.Count; i++) {
+								Vector3[] childPoints = (Vector3[])childLines [i];
+								if (childPoints != null) {
 										Vector3[] old = points;
-										points = new Vector3[points.Length + nodes.Length];
+										points = new Vector3[points.Length + childPoints.Length];
 										old.CopyTo (points, 0);
-										nodes.CopyTo (points, old.Length);
+										childPoints.CopyTo (points, old.Length);
 								}
 						}
 				}
@@ -202,7 +202,7 @@ public class Node
 
 		public Node[] findNodes (Vector3 point,float precision)
 		{
-				zzz = 0;
+				recursionCount = 0;
 				return findNodes (this, point, null, precision);
 		}
 
@@ -226,8 +226,8 @@ public class Node
 		/// </summary>
 		private static Node[] findNodes (Node enterNode, Vector3 point, Node passedNodes, float precision)
 		{
-				zzz++;
-				if (zzz > 1000) {
+				recursionCount++;
+				if (recursionCount > 1000) {
 						Debug.LogError ("Node: overcycling!");
 						return null;
 				}
@@ -246,23 +246,23 @@ public class Node
 				if (isNearPoints (enterNode.point, point, precision)) {
 						return new Node[]{ enterNode };
 				}
-				Node[] founded = null;
+				Node[] found = null;
 				if (enterNode.nodes != null) {
 						foreach (Node node in enterNode.nodes) {
 								Node[] n = findNodes (node, point, passedNodes, precision);
 								if (n != null) {
-										if (founded != null) {
-												Node[] old = founded;
-												founded = new Node[old.Length + n.Length];
-												old.CopyTo (founded, 0);
-												n.CopyTo (founded, old.Length);
+										if (found != null) {
+												Node[] old = found;
+												found = new Node[old.Length + n.Length];
+												old.CopyTo (found, 0);
+												n.CopyTo (found, old.Length);
 										} else {
-												founded = n;
+												found = n;
 										}
 								}
 						}
 				}
-				return founded;
+				return found;
 		}
 
 		private static Node[] findNodes (Node enterNode, Vector3 point, Node passedNodes)
@@ -272,7 +272,7 @@ public class Node
 	
 		public static Node[] findNodes (Node enterNode, Vector3 point)
 		{
-				zzz = 0;
+				recursionCount = 0;
 				return findNodes (enterNode, point, null);
 		}
 
@@ -283,7 +283,7 @@ public class Node
 
 		public static Node[] GetNodeList (Node enterNode)
 		{
-				zzz = 0;
+				recursionCount = 0;
 				return GetNodeList (enterNode, null);
 		}
 
@@ -292,8 +292,8 @@ public class Node
 		/// </summary>
 		private static Node[] GetNodeList (Node enterNode, Node passedNodes)
 		{
-				zzz++;
-				if (zzz > 1000) {
+				recursionCount++;
+				if (recursionCount > 1000) {
 						Debug.LogError ("Node: overcycling!");
 						return null;
 				}
@@ -309,23 +309,23 @@ public class Node
 						passedNodes = new Node (Vector3.zero, new Node[]{ enterNode });
 				}
 	
-				Node[] finded = new Node[]{ enterNode };
+				Node[] found = new Node[]{ enterNode };
 				if (enterNode.nodes != null) {
 						foreach (Node node in enterNode.nodes) {
 								Node[] n = GetNodeList (node, passedNodes);
 								if (n != null) {
-										if (finded != null) {
-												Node[] old = finded;
-												finded = new Node[old.Length + n.Length];
-												old.CopyTo (finded, 0);
-												n.CopyTo (finded, old.Length);
+										if (found != null) {
+												Node[] old = found;
+												found = new Node[old.Length + n.Length];
+												old.CopyTo (found, 0);
+												n.CopyTo (found, old.Length);
 										} else {
-												finded = n;
+												found = n;
 										}
 								}
 						}
 				}
-				return finded;
+				return found;
 		}
 
 		public Node GetNearestNode (Vector3 pos)
@@ -333,11 +333,11 @@ public class Node
 				return GetNearestNode (this, pos);
 		}
 	
-		public static Node GetNearestNode (Node nodes, Vector3 pos)
+		public static Node GetNearestNode (Node enterNode, Vector3 pos)
 		{
 				Node nearestNode = null;
 				float minDist = float.MaxValue;
-				Node[] nodeList = nodes.getNodeList ();
+				Node[] nodeList = enterNode.getNodeList ();
 				foreach (Node node in nodeList) {
 						float dist = (pos - node.point).magnitude;
 						if (dist < minDist) {
@@ -359,22 +359,22 @@ public class Node
 		/// </summary>
 		public static Vector3[] CollectAxis (Node node, Matrix4x4 matrix)
 		{
-				Vector3[] ppp = null;
+				Vector3[] axes = null;
 
 				if (node != null && node.nodes != null && node.nodes.Length > 0) {
-						ppp = new Vector3[node.nodes.Length];
+						axes = new Vector3[node.nodes.Length];
 
 						Vector3 point0 = node.point;
 						point0 = matrix.MultiplyPoint (point0);
 						for (int i = 0; i < node.nodes.Length; i++) {
 								Vector3 point1 = node.nodes [i].point;
 								point1 = matrix.MultiplyPoint (point1);
-								ppp [i] = point1 - point0;
+								axes [i] = point1 - point0;
 						}
 			
 				}
 
-				return ppp;
+				return axes;
 		}
 
 		/// <summary>
@@ -388,10 +388,10 @@ public class Node
 				float projLen = 0;
 				if (axis != null) {
 						for (int i = 0; i < axis.Length; i++) {
-								Vector3 cntAx = axis [i];
-								Vector3 proj = Vector3.Project (dir, cntAx.normalized);
+								Vector3 currAxis = axis [i];
+								Vector3 proj = Vector3.Project (dir, currAxis.normalized);
 								float len = proj.magnitude;
-								if ((proj.normalized + cntAx.normalized).magnitude < (proj.normalized - cntAx.normalized).magnitude) {
+								if ((proj.normalized + currAxis.normalized).magnitude < (proj.normalized - currAxis.normalized).magnitude) {
 										len = 0;
 								}
 								if (len > projLen) {
