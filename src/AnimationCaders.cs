@@ -10,7 +10,7 @@ public class AnimationCaders : MonoBehaviour {
 	
 	private Rect firstTexCoords;
 	
-	float currFloat = 0;
+	float currFrame = 0;
 	
 	Sprite2D spr = null;
 	// Use this for initialization
@@ -35,10 +35,10 @@ public class AnimationCaders : MonoBehaviour {
 			// Frames are packed row by row in the texture. With texSize.x 512 and sprite width
 			// 100, picsOnLine is 5. Frame 7 is then row 1, column 2, each step offset by the
 			// sprite size plus cadersPadding.
-			int intFloat = (int)currFloat;
+			int frame = (int)currFrame;
 			int picsOnLine = (int)(texSize.x / spr.Size.x);
-			float line = (int)Mathf.Floor(intFloat/picsOnLine);
-			float position = intFloat - picsOnLine*line;
+			float line = Mathf.Floor(frame/picsOnLine);
+			float position = frame - picsOnLine*line;
 			float xTex = firstTexCoords.x+position*(spr.Size.x+cadersPadding);
 			float yTex = firstTexCoords.y+line*(spr.Size.y+cadersPadding);
 			float widthTex = firstTexCoords.width;
@@ -46,10 +46,10 @@ public class AnimationCaders : MonoBehaviour {
 			spr.TextureCoords = new Rect(xTex,yTex,widthTex,heightTex);
 			spr.UpdateMesh();
 			// Advances speed frames per second and wraps to 0 at cadersNumber.
-			currFloat += speed*Time.deltaTime;
-			if(currFloat >= cadersNumber)
+			currFrame += speed*Time.deltaTime;
+			if(currFrame >= cadersNumber)
 			{
-				currFloat= 0;
+				currFrame= 0;
 			}
 		}
 	}

@@ -11,7 +11,7 @@ public class GameIndex : Game
 	GameObject[] items;
 	GameObject slider;
 	int lastLevelIndex = -1;
-	string tapedID;
+	string tappedID;
 	Vector3 startPos;
 	Vector2 lastTouchPoint = TouchObject.NULL_VECTOR2;
 	TouchObject arrowLeft;
@@ -194,13 +194,13 @@ public class GameIndex : Game
 		}
 	}
 
-	TouchObject getArrow(string arrowName, System.Action onTap)
+	TouchObject getArrow(string arrowName, System.Action onTouch)
 	{
 		GameObject arrowObj = findWithNameDeep( arrowName );
 		if( arrowObj == null ) return null;
 		TouchObject arrow = arrowObj.GetComponent<TouchObject>();
 		if( arrow == null ) return null;
-		arrow.onTouchActionExtern = onTap;
+		arrow.onTouchActionExtern = onTouch;
 		return arrow;
 	}
 
@@ -214,14 +214,14 @@ public class GameIndex : Game
 	{
 		if (started == false) return;
 		moveTo( startPos + pagesDX*Vector3.right );
-		tapedID = null;
+		tappedID = null;
 	}
 
 	void onRight()
 	{
 		if (started == false) return;
 		moveTo( startPos + pagesDX*Vector3.left );
-		tapedID = null;
+		tappedID = null;
 	}
 
 	void activateItem( string level_id )
@@ -239,7 +239,7 @@ public class GameIndex : Game
 	{
 		// A null id comes from a slot with no level record and opens the store page instead.
 		if( level_id == null ) Application.OpenURL( "https://play.google.com/store/apps/details?id=ru.daldaza.rooms" );
-		else if (started) tapedID = level_id;
+		else if (started) tappedID = level_id;
 	}
 
 	void onBuy()
@@ -289,11 +289,10 @@ public class GameIndex : Game
 			// back to startPos.
 			if( pos.x <= 0 && Mathf.Abs(pos.x) < maxDist ) dist = Mathf.Ceil(Mathf.Abs(dist) / pagesDX) * pagesDX * dist / Mathf.Abs(dist);
 			else dist = 0;
-			Vector3 lastPos = startPos + dist * Vector3.right;
-			moveTo(lastPos);
+			moveTo(startPos + dist * Vector3.right);
 		}
 		else {
-			if( tapedID != null ) activateItem(tapedID);
+			if( tappedID != null ) activateItem(tappedID);
 			slider.transform.localPosition = startPos;
 		}
 	}
@@ -332,7 +331,7 @@ public class GameIndex : Game
 		// Keeps the sign in front of the slider's items.
 		pos.z = -5;
 		GameObject prefab = (GameObject)Resources.Load( signName );
-		GameObject obj = (GameObject)GameObject.Instantiate( prefab );
+		GameObject obj = GameObject.Instantiate( prefab );
 		obj.transform.parent = slider.transform;
 		obj.transform.localPosition = pos;
 	}

@@ -89,27 +89,27 @@ public class GameMathSumm : Game
 	/// </summary>
 	protected GameObject createSet(GameObject place,string itemPicName,int correct,int n)
 	{		
-		string[] itemSigns=null;
+		string[] otherPicNames=null;
 		GameObject setProto=setProtos[n];
 
 		if (correct<1)
 		{
 			// Assumes itemPicName occurs exactly once in itemPicNames, which keeps j within the
 			// array.
-			itemSigns=new string[itemPicNames.Length-1];
+			otherPicNames=new string[itemPicNames.Length-1];
 			int j=0;
 			for (int i=0;i<itemPicNames.Length;i++)
 			{
 				if (itemPicNames[i]!=itemPicName)
 				{
-					itemSigns[j]=itemPicNames[i];
+					otherPicNames[j]=itemPicNames[i];
 					j++;
 				}
 			}
 		}				
 	
-		var proto= Instantiate(setProto,place.transform.position,place.transform.rotation) as GameObject;		
-		proto.transform.parent=place.transform;
+		var setInstance= Instantiate(setProto,place.transform.position,place.transform.rotation) as GameObject;		
+		setInstance.transform.parent=place.transform;
 
 		// The integer Random.Range excludes its upper end, so this is always n-1.
 		int incorrectIndexMin=Random.Range(n-1,n);
@@ -118,25 +118,25 @@ public class GameMathSumm : Game
 			incorrectIndexMin=-1;
 		}		
 		
-		for (int i=0;i<proto.transform.childCount;i++)
+		for (int i=0;i<setInstance.transform.childCount;i++)
 		{	
-			SpriteTextureMap2D child=proto.transform.GetChild(i).gameObject.GetComponent<SpriteTextureMap2D>();
+			SpriteTextureMap2D child=setInstance.transform.GetChild(i).gameObject.GetComponent<SpriteTextureMap2D>();
 
-			string itemPicName1=itemPicName;
+			string childPicName=itemPicName;
 			if ((correct<1)&&(i>incorrectIndexMin))
 			{
-				itemPicName1=itemSigns[Random.Range(0,itemSigns.Length)];				
+				childPicName=otherPicNames[Random.Range(0,otherPicNames.Length)];				
 			}
 
-			if (!itemPicName1.Contains(".png"))
+			if (!childPicName.Contains(".png"))
 			{
-				itemPicName1+=".png";
+				childPicName+=".png";
 			}
 
-			child.setPictureName(itemPicName1);
+			child.setPictureName(childPicName);
 		}	
 
-		return proto;
+		return setInstance;
 	}
 
 	IEnumerator nextRoundPrepare(float delay)
@@ -203,24 +203,24 @@ public class GameMathSumm : Game
 		createSet(places[1],itemPicName2,1,n2-1);
 		if (correct<1)
 		{
-			// r2 is 0 to 6. Values 1 and 2 drop an item, 3 to 6 add one while a larger prototype
-			// exists, and once at the cap 6 or any other value swaps one item between kinds. Equal
-			// pictures then fall back to a smaller total.
-			int r2=Random.Range(0,7);	
+			// variant is 0 to 6. Values 1 and 2 drop an item, 3 to 6 add one while a larger
+			// prototype exists, and once at the cap 6 or any other value swaps one item between
+			// kinds. Equal pictures then fall back to a smaller total.
+			int variant=Random.Range(0,7);	
 
-			if (r2==1)
+			if (variant==1)
 			{
 				createSet(places[2],itemPicName1,n1-1,itemPicName2,n2,n3-1);
 			}
 			else
-			if (r2==2)
+			if (variant==2)
 			{
 				createSet(places[2],itemPicName1,n1,itemPicName2,n2-1,n3-1);
 			}
 			else
 			if (n3<setProtos.Length)
 			{
-				if (r2==4)
+				if (variant==4)
 				{	
 					createSet(places[2],itemPicName1,n1+1,itemPicName2,n2,n3+1);
 				}
@@ -232,7 +232,7 @@ public class GameMathSumm : Game
 			else
 			if (itemPicName1!=itemPicName2)
 			{
-				if (r2==6)
+				if (variant==6)
 				{
 					createSet(places[2],itemPicName1,n1+1,itemPicName2,n2-1,n3);
 				}
@@ -282,12 +282,12 @@ public class GameMathSumm : Game
 		{
 			return null;
 		}
-		string[] strs1=new string[newStrs.Count];
-		for (int i=0;i<strs1.Length;i++)
+		string[] result=new string[newStrs.Count];
+		for (int i=0;i<result.Length;i++)
 		{
-			strs1[i]=(string)newStrs[i];
+			result[i]=(string)newStrs[i];
 		}
-		return strs1;
+		return result;
 	}
 
 	protected GameObject createSet(GameObject place,string itemPicName1,int count1,string itemPicName2,int count2,int n)
@@ -297,8 +297,8 @@ public class GameMathSumm : Game
 		
 		GameObject setProto=setProtos[n-1];
 
-		var proto= Instantiate(setProto,place.transform.position,place.transform.rotation) as GameObject;		
-		proto.transform.parent=place.transform;
+		var setInstance= Instantiate(setProto,place.transform.position,place.transform.rotation) as GameObject;		
+		setInstance.transform.parent=place.transform;
 
 		// Slots beyond count1+count2 are filled with a picture that matches neither addend. When
 		// no such picture exists, null is used.
@@ -309,9 +309,9 @@ public class GameMathSumm : Game
 			itemPicName0=emptys[Random.Range(0,emptys.Length)];		
 		}
 
-		for (int i=0;i<proto.transform.childCount;i++)
+		for (int i=0;i<setInstance.transform.childCount;i++)
 		{	
-			SpriteTextureMap2D child=proto.transform.GetChild(i).gameObject.GetComponent<SpriteTextureMap2D>();
+			SpriteTextureMap2D child=setInstance.transform.GetChild(i).gameObject.GetComponent<SpriteTextureMap2D>();
 
 			string itemPicName=null;
 			if (i<count1)
@@ -337,7 +337,7 @@ public class GameMathSumm : Game
 			child.setPictureName(itemPicName);
 		}	
 
-		return proto;
+		return setInstance;
 	}
 
 	void onCorrect()

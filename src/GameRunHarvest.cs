@@ -107,7 +107,7 @@ public class GameRunHarvest : Game {
 	ProgressBar progressFail;
 	void initProgress() {
 		progressBar = findWithNameDeep(progressBarName).GetComponent<ProgressBar>();
-		progressBar.Init((int)getPrograssMax(), 0);
+		progressBar.Init((int)getProgressMax(), 0);
 		// With no copper time set, stars depend on mistakes and a fail bar is shown. Otherwise the
 		// level's time thresholds set the stars.
 		if (currLevel.timeCooper <= 0) {
@@ -132,7 +132,7 @@ public class GameRunHarvest : Game {
 		}
 		return Mathf.Min(currLevel.timeCooper, Time.time - startTime);
 	}
-	float getPrograssMax() {
+	float getProgressMax() {
 		if (runTime > 0) {
 			return runTime;
 		}
@@ -221,7 +221,7 @@ public class GameRunHarvest : Game {
 	/// speed, so 1000 units at 250 per second take 4 s.
 	/// </summary>
 	void startSegs() {
-		float rate = getProgress() / getPrograssMax();
+		float rate = getProgress() / getProgressMax();
 		float speed = segsSpeedMin + (segsSpeedMax - segsSpeedMin) * rate;
 		startSegs(segsDist.magnitude / speed);
 		walker.SetAnimationSpeed(walkerSpeedRateMin + (walkerSpeedRateMax - walkerSpeedRateMin) * rate);
@@ -265,13 +265,13 @@ public class GameRunHarvest : Game {
 	int getNearestNWay(Vector3 walkerPos) {
 		float x = walkerPos.x;
 		float y = walkerPos.y;
-		int nn = 0;
+		int nearest = 0;
 		if (moveDir.y != 0) {
 			float d = Mathf.Abs(y-ways[0].y);
 			for (int i = 1; i < ways.Length;i++) {
 				if (Mathf.Abs(y -ways[i].y) < d) {
 					d = Mathf.Abs(y -ways[i].y);
-					nn = i;
+					nearest = i;
 				}
 			}
 		}else if (moveDir.x != 0) {
@@ -279,11 +279,11 @@ public class GameRunHarvest : Game {
 			for (int i = 1; i < ways.Length;i++) {
 				if (Mathf.Abs(x -ways[i].x) < d) {
 					d = Mathf.Abs(x -ways[i].x);
-					nn = i;
+					nearest = i;
 				}
 			}
 		}
-		return nn;
+		return nearest;
 	}
 
 	void setWalker() {
@@ -343,17 +343,17 @@ public class GameRunHarvest : Game {
 
 
 	void onUp() {
-		int chk = currNWay;
+		int prevNWay = currNWay;
 		currNWay = Mathf.Min (currNWay + 1, ways.Length-1);
-		if (chk != currNWay) { 
+		if (prevNWay != currNWay) { 
 			moveWalker (currNWay);
 			playAudio(onForwardAudio);
 		}
 	}
 	void onDown() {
-		int chk = currNWay;
+		int prevNWay = currNWay;
 		currNWay = Mathf.Max (0, currNWay - 1);
-		if (chk != currNWay) { 
+		if (prevNWay != currNWay) { 
 			moveWalker (currNWay);
 			playAudio(onBackAudio);
 		}
@@ -427,19 +427,19 @@ public class GameRunHarvest : Game {
 	/// Collides the objects.
 	/// </summary>
 	/// <returns><c>true</c>, if objects was collided, <c>false</c> otherwise.</returns>
-	/// <param name="items">Items.</param>
+	/// <param name="objs">Objects.</param>
 	/// <param name="radius">Hit distance.</param>
 	/// <param name="onCollide">Call back.</param>
-	bool collideObjs(GameObject[] items, float radius, System.Action< GameObject > onCollide) {
+	bool collideObjs(GameObject[] objs, float radius, System.Action< GameObject > onCollide) {
 		Vector3 wp = walker.transform.position;
-		if (items != null) {
-			for (int i = 0; i < items.Length;i++) {
-				if (items[i] != null) {
-					Vector3 ip = items[i].transform.position;
+		if (objs != null) {
+			for (int i = 0; i < objs.Length;i++) {
+				if (objs[i] != null) {
+					Vector3 ip = objs[i].transform.position;
 					if (Mathf.Abs(ip.y-wp.y) < waysDist/2) {
 						if ((ip - wp).magnitude < radius) {
-							onCollide(items[i]);
-							items[i] = null;
+							onCollide(objs[i]);
+							objs[i] = null;
 							return true;
 						}
 					}
@@ -556,7 +556,7 @@ public class GameRunHarvest : Game {
 					progressBar.SetCount (count);
 				}
 			}
-			if (getProgress() >= getPrograssMax()) {
+			if (getProgress() >= getProgressMax()) {
 				gameWinDelay ();
 			}
 		}

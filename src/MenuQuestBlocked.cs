@@ -54,8 +54,8 @@ public class MenuQuestBlocked : Menu
 		{
 				yield return new WaitForSeconds (delay);
 
-				RecordQuest qp = LEVELS.GetQuestPrevious (quest.id);
-				int n = LEVELS.GetQuestIndex (qp.id);
+				RecordQuest prevQuest = LEVELS.GetQuestPrevious (quest.id);
+				int n = LEVELS.GetQuestIndex (prevQuest.id);
 
 				AudioClip vTitle = voiceTitles [n];
 				int stars = quest.required_prev_stars;
@@ -72,13 +72,13 @@ public class MenuQuestBlocked : Menu
 		{
 				// With no quest given, the last quest in the list is shown.
 				if (quest == null) {
-						RecordQuest[] qq = LEVELS.GetQuests ();
-						quest = qq [qq.Length - 1];
+						RecordQuest[] quests = LEVELS.GetQuests ();
+						quest = quests [quests.Length - 1];
 				}
 				timeRequiredUtc = ACCOUNT.GetQuestOpenTime (quest);
-				RecordQuest qp = LEVELS.GetQuestPrevious (quest.id);
+				RecordQuest prevQuest = LEVELS.GetQuestPrevious (quest.id);
 
-				SetText ("txt-title-prev", qp.txt_title.getString ());
+				SetText ("txt-title-prev", prevQuest.txt_title.getString ());
 
 				redrawStars (quest.required_prev_stars);
 				redrawTime ();
