@@ -7,12 +7,12 @@ using System.Collections.Generic;
 /// </summary>
 public class BannerChartBoostAndroid : BANNER 
 {
-	static string layerMain = "zhopa";
+	static string interstitialLocation = "zhopa";
 
 	/// <summary>
 	/// While hidden, every cache, has and show call is a no-op or returns false.
 	/// </summary>
-	bool bannerHided = false;
+	bool bannerHidden = false;
 	bool readyInterstitial = false;
 
 	void OutDebug(object obj)
@@ -32,17 +32,16 @@ public class BannerChartBoostAndroid : BANNER
 
 	public override bool isVisible() 
 	{ 
-		return !bannerHided;
+		return !bannerHidden;
 	}
 	
 	public override bool hasRewardedVideo()
 	{ 
 		// Also needs a cached interstitial, so no video is reported until one interstitial has
 		// cached.
-		if(inited && readyInterstitial && !bannerHided)
+		if(inited && readyInterstitial && !bannerHidden)
 		{
-			bool result = ChartboostAndroid.hasCachedRewardedVideo("None");
-			return result;
+			return ChartboostAndroid.hasCachedRewardedVideo("None");
 		}
 
 		return false;
@@ -55,7 +54,7 @@ public class BannerChartBoostAndroid : BANNER
 	List<System.Action<int>> onRewardedVideoComplete;
 	public override void showRewardedVideo(System.Action<int> onComplete)
 	{
-		if(inited && !bannerHided)
+		if(inited && !bannerHidden)
 		{
 			OutDebug("cha-cha-cha-cha-cha-cha   BannerChartBoostAndroid.showRewardedVideo");
 			
@@ -73,7 +72,7 @@ public class BannerChartBoostAndroid : BANNER
 
 	public override void requestRewardedVideo()
 	{
-		if(inited && !bannerHided)
+		if(inited && !bannerHidden)
 		{
 			ChartboostAndroid.cacheRewardedVideo("None");
 		}
@@ -81,10 +80,9 @@ public class BannerChartBoostAndroid : BANNER
 	
 	public override bool hasInterstitial()
 	{ 
-		if(inited && readyInterstitial && !bannerHided)
+		if(inited && readyInterstitial && !bannerHidden)
 		{
-			bool result = ChartboostAndroid.hasCachedInterstitial(layerMain);
-			return result;
+			return ChartboostAndroid.hasCachedInterstitial(interstitialLocation);
 		}
 
 		return false;
@@ -92,11 +90,11 @@ public class BannerChartBoostAndroid : BANNER
 
 	public override void showInterstitial()
 	{
-		if(inited && !bannerHided)
+		if(inited && !bannerHidden)
 		{
 			OutDebug("cha-cha-cha-cha-cha-cha   BannerChartBoostAndroid.ShowInterstitial");
 
-			ChartboostAndroid.showInterstitial(layerMain);
+			ChartboostAndroid.showInterstitial(interstitialLocation);
 		}
 	}
 
@@ -105,21 +103,21 @@ public class BannerChartBoostAndroid : BANNER
 		// Marks a video as wanted, so Update keeps re-caching videos alongside interstitials.
 		base.requestRewardedVideo();
 
-		if(inited && !bannerHided)
+		if(inited && !bannerHidden)
 		{
 			OutDebug("cha-cha-cha-cha-cha-cha   BANNERChartBoost CacheInterstitial");
-			ChartboostAndroid.cacheInterstitial(layerMain);
+			ChartboostAndroid.cacheInterstitial(interstitialLocation);
 		}
 	}
 	
 	public override void showBanner() 
 	{
-		bannerHided = false;
+		bannerHidden = false;
 	}
 
 	public override void hideBanner() 
 	{
-		bannerHided = true;
+		bannerHidden = true;
 	}
 
 

@@ -55,17 +55,13 @@ public class GameItemsCatch_Jumper : ObjBase
 	{
 		// flipped records the facing so the sprite turns only when the direction changes.
 		if(toFlip && !flipped) { flip(); flipped = true; }
-		Vector3 pos = transform.localPosition;
-		Vector3 to = pos - dv;
-		goTo(to);
+		goTo(transform.localPosition - dv);
 	}
 
 	void onRight()
 	{
 		if(toFlip && flipped) { flip(); flipped = false; }
-		Vector3 pos = transform.localPosition;
-		Vector3 to = pos + dv;
-		goTo( to );
+		goTo( transform.localPosition + dv );
 	}
 
 	void Update()

@@ -185,22 +185,22 @@ public class GamePyatnashki : Game
 
 	private void addPuzzleBorder(GameObject item,GameObject border)
 	{
-		GameObject border_=Instantiate(border);
-		RedrawSprite(border_);
-		border_.transform.parent=item.transform;
-		border_.transform.localPosition=Vector3.back;
+		GameObject borderCopy=Instantiate(border);
+		RedrawSprite(borderCopy);
+		borderCopy.transform.parent=item.transform;
+		borderCopy.transform.localPosition=Vector3.back;
 	}
 
-	private int[] getSordIndexes()
+	private int[] getSortIndexes()
 	{
 		int[] ret=new int[items.Length];
 		for(int i=0; i<items.Length; i++)
 		{
-			Vector2 drag_=items[i].getBasePosition();
+			Vector2 basePos=items[i].getBasePosition();
 			for(int j=0; j<itemsStartPos.Length; j++)
 			{
 				// Positions count as equal within 10 units, the same tolerance isFinish uses.
-				if(((Vector2)itemsStartPos[j]-drag_).magnitude<10)
+				if(((Vector2)itemsStartPos[j]-basePos).magnitude<10)
 				{
 					ret[i]=j;
 				}
@@ -331,6 +331,6 @@ public class GamePyatnashki : Game
 	{
 		buttonFinish.GetComponent<Collider>().enabled=false;
 		iTween.FadeTo(buttonFinish,0,0.5f);
-		GameWin(starsPuzzle,(float)(timePuzzle));
+		GameWin(starsPuzzle,timePuzzle);
 	}
 }

@@ -67,8 +67,8 @@ public class GameRace_Item : ObjBase
 				// The obstacle is moved 5 units in front of the racer for the rest of its flight,
 				// and it fades out linearly over the time left.
 				posTo.z=racer.transform.localPosition.z-5;
-				float dt=goTime-(Time.time-startTime);
-				if(dt>0)
+				float timeLeft=goTime-(Time.time-startTime);
+				if(timeLeft>0)
 				{
 					Vector3 pos=transform.localPosition;
 					pos.z=posTo.z;
@@ -76,15 +76,15 @@ public class GameRace_Item : ObjBase
 					iTween.MoveTo(gameObject,iTween.Hash("position",posTo,
 					                                     "islocal",true,
 					                                     "easetype","linear",
-					                                     "time",dt));
+					                                     "time",timeLeft));
 					iTween.ScaleTo(gameObject,iTween.Hash("scale",Vector3.one,
 					                                      "islocal",true,
 					                                      "easetype","linear",
-					                                      "time",dt,
+					                                      "time",timeLeft,
 					                                      "oncomplete","onComplete"));
 					iTween.FadeTo(gameObject,iTween.Hash("alpha",0,
 					                                     "easetype","linear",
-					                                     "time",dt));
+					                                     "time",timeLeft));
 				}
 
 				if(onCompleteAction!=null)

@@ -205,14 +205,14 @@ public class GameRunNJump : Game {
 	/// and 3 gives 0.
 	/// </summary>
 	protected override int currStars() {
-		int fc = maxFailCount - failCount;
-		if (fc == maxFailCount) {
+		int livesLeft = maxFailCount - failCount;
+		if (livesLeft == maxFailCount) {
 			return 3;
 		}
-		if (fc == maxFailCount-1) {
+		if (livesLeft == maxFailCount-1) {
 			return 2;
 		}
-		if (fc > 0) {
+		if (livesLeft > 0) {
 			return 1;
 		}
 		return 0;
@@ -376,8 +376,7 @@ public class GameRunNJump : Game {
 		float pFrom = tFrom - tTo + dr;
 		float pRate = (pFrom * rate) + pTo;
 		float pRateTo = pRate + dr;
-		float res = UnityEngine.Random.Range (pRate, pRateTo);
-		return res;
+		return UnityEngine.Random.Range (pRate, pRateTo);
 	}
 
 	float getObstacleTime() {
@@ -486,10 +485,10 @@ public class GameRunNJump : Game {
 		if (lastFailCount < failCount) {
 			outDamage();
 		}
-		int fc = Mathf.Max(0,maxFailCount - failCount);
-		progressFail.SetCount(fc);
+		int livesLeft = Mathf.Max(0,maxFailCount - failCount);
+		progressFail.SetCount(livesLeft);
 
-		interFace.SetProgressCircle (fc);
+		interFace.SetProgressCircle (livesLeft);
 
 		lastFailCount = failCount;
 	}
@@ -542,8 +541,7 @@ public class GameRunNJump : Game {
 					obstacle.SetActive(false);
 				}
 
-				int stars = currStars();
-				GameWin(stars,"mistakes",failCount);
+				GameWin(currStars(),"mistakes",failCount);
 			}
 		}
 	}

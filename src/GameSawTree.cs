@@ -14,7 +14,7 @@ public class GameSawTree : Game {
 	ObjectAnimationPlayer[] reactors;
 	Vector2 lastTouchPos = TouchObject.NULL_VECTOR2;
 	float countRate;
-	int countWorkSound;
+	int workSoundIndex;
 	float rateLast;
 
 	protected override void Init () {
@@ -30,11 +30,11 @@ public class GameSawTree : Game {
 		SetAnimationSpeed(worker, 0);
 		worker.Play();
 		
-		TouchObject to = worker.GetComponent<TouchObject>();
-		if (to == null) {
-			to =  worker.gameObject.AddComponent<TouchObject>();
+		TouchObject touch = worker.GetComponent<TouchObject>();
+		if (touch == null) {
+			touch =  worker.gameObject.AddComponent<TouchObject>();
 		}
-		to.onTouchActionExternId = onWorkerTouch;
+		touch.onTouchActionExternId = onWorkerTouch;
 	}
 
 	void onWorkerTouch (int id) {
@@ -63,11 +63,11 @@ public class GameSawTree : Game {
 			// adds 1/40.
 			if (astateWorker.time < astateWorker.length && astateWorker.time > 0) countRate += Mathf.Abs(rate / countMax) / 2;
 			astateWorker.time = Mathf.Max(0, Mathf.Min(astateWorker.length, astateWorker.time + rate * astateWorker.length));			
-			foreach (ObjectAnimationPlayer rect in reactors) {
+			foreach (ObjectAnimationPlayer reactor in reactors) {
 				if (countRate < 1) {
-					setAnimationState(rect.GetComponent<Animation>(), countRate);
+					setAnimationState(reactor.GetComponent<Animation>(), countRate);
 				} else {
-					rect.Play(1);
+					reactor.Play(1);
 				}
 			}
 
@@ -78,9 +78,9 @@ public class GameSawTree : Game {
 				if (Mathf.Sign(rate) != Mathf.Sign(rateLast) || rateLast == 0) {
 					if (rate !=0) {
 						rateLast = rate;
-						playAudio(workSounds[countWorkSound]);
-						countWorkSound++;
-						if (countWorkSound >= workSounds.Length) countWorkSound = 0;
+						playAudio(workSounds[workSoundIndex]);
+						workSoundIndex++;
+						if (workSoundIndex >= workSounds.Length) workSoundIndex = 0;
 					}
 				}
 			}
@@ -110,16 +110,15 @@ public class GameSawTree : Game {
 			if (!finished) {
 
 				opilki.StopParticles();
-				bool playing = true;
-				// The game is won only once no reactor animation is still playing. "playing" is
-				// true when all reactors are idle.
-				foreach (ObjectAnimationPlayer rect in reactors) {
-					if (rect.GetComponent<Animation>().isPlaying) {
-						playing = false;
-						Debug.Log(rect.name + " is playing");
+				bool allIdle = true;
+				// The game is won only once no reactor animation is still playing.
+				foreach (ObjectAnimationPlayer reactor in reactors) {
+					if (reactor.GetComponent<Animation>().isPlaying) {
+						allIdle = false;
+						Debug.Log(reactor.name + " is playing");
 					}
 				}
-				if (playing) {
+				if (allIdle) {
 					GameWin();
 					finished = true;
 				}

@@ -121,7 +121,7 @@ public class GameSwampJump : Game {
 		GameObject[] ret = new GameObject[NX];
 		// Row offset from the jumper's row. Rows with a negative offset lie behind the jumper and
 		// are left empty.
-		int _iy = iy - Mathf.FloorToInt(NY/2f-2);
+		int rowOffset = iy - Mathf.FloorToInt(NY/2f-2);
 		// No more lines are generated past gameStepsMax, so the final rows stay blank.
 		if (steps <= gameStepsMax) {
 			for (int ix = 0; ix < NX; ix ++) {
@@ -134,7 +134,7 @@ public class GameSwampJump : Game {
 				if (it != null) {
 					// Columns are half an item step apart and centred on column NX/2.
 					float x = (ix-NX/2)*itemsDist.x/2;
-					float y = jumper.transform.position.y + _iy * itemsDist.y;
+					float y = jumper.transform.position.y + rowOffset * itemsDist.y;
 					float z = jumper.transform.position.z + 10;
 					it.transform.position = new Vector3(x, y, z);
 					ret[ix] = it;
@@ -169,12 +169,12 @@ public class GameSwampJump : Game {
 
 		for (int iy = 0; iy < NY; iy ++) {
 			
-			int _iy = iy - Mathf.FloorToInt(NY/2f-2);
-			if (_iy >= 0) {
-				if (_iy == 0) {
+			int rowOffset = iy - Mathf.FloorToInt(NY/2f-2);
+			if (rowOffset >= 0) {
+				if (rowOffset == 0) {
 					indexJumper = new Vector2(NX/2, iy);
 				}
-				itemsField[iy] = getItemsLine(_iy, iy);
+				itemsField[iy] = getItemsLine(rowOffset, iy);
 				nextIndexWay();
 			}
 		}
@@ -387,14 +387,14 @@ public class GameSwampJump : Game {
 	Vector2 getNearestItem (int nx, int ny) {
 
 		if (itemsField[ny] != null) {
-			for (int xn = 0; xn < NX; xn++) {
-				int ixn = nx + xn;
-				int ixp = nx - xn;
-				if (ixn >= 0 && ixn < NX && itemsField[ny][ixn] != null) {
-					if (itemsField[ny][ixn].tag == "ITEM") return new Vector2(ixn, ny);
+			for (int offset = 0; offset < NX; offset++) {
+				int ixRight = nx + offset;
+				int ixLeft = nx - offset;
+				if (ixRight >= 0 && ixRight < NX && itemsField[ny][ixRight] != null) {
+					if (itemsField[ny][ixRight].tag == "ITEM") return new Vector2(ixRight, ny);
 				}
-				if (ixp >= 0 && ixp < NX && itemsField[ny][ixp] != null) {
-					if (itemsField[ny][ixp].tag == "ITEM") return new Vector2(ixp, ny);
+				if (ixLeft >= 0 && ixLeft < NX && itemsField[ny][ixLeft] != null) {
+					if (itemsField[ny][ixLeft].tag == "ITEM") return new Vector2(ixLeft, ny);
 				}
 			}
 		}
@@ -411,11 +411,11 @@ public class GameSwampJump : Game {
 
 			int ix = (int)indexJumper.x;
 			int iy = (int)indexJumper.y;
-			GameObject itemO = getItem(ix, iy);
-			if (itemO != null && itemO.tag == "ITEM") {
-				GameSwampJump_Item item = itemO.GetComponent<GameSwampJump_Item>();
+			GameObject itemObject = getItem(ix, iy);
+			if (itemObject != null && itemObject.tag == "ITEM") {
+				GameSwampJump_Item item = itemObject.GetComponent<GameSwampJump_Item>();
 				if (item == null) {
-					item = itemO.AddComponent<GameSwampJump_Item>();
+					item = itemObject.AddComponent<GameSwampJump_Item>();
 				}
 				if (!item.IsActivated()) {
 					// The item calls back here once its animation ends and it is deleted. The
